@@ -1,0 +1,106 @@
+// Stand-in for the phone platform that hosts Xamarin.Forms: platform services, system resources,
+// application properties and page alerts, so pages, bindings, DependencyService and Device calls run headless.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace Stubs.Platform
+{
+    public static class HeadlessPlatform
+    {
+        /// <summary>Every alert a page showed, as "title: message".</summary>
+        public static readonly ConcurrentQueue<string> Alerts = new ConcurrentQueue<string>();
+        /// <summary>The answer given to a page's two-button alert.</summary>
+        public static bool AlertAccepts = true;
+
+        static bool initialized;
+
+        public static void Init()
+        {
+            if (initialized) return;
+            initialized = true;
+            Device.PlatformServices = new PlatformServices();
+            Device.Info = new Info();
+            DependencyService.Register<ISystemResourcesProvider, SystemResources>();
+            DependencyService.Register<IDeserializer, PropertyStore>();
+            MessagingCenter.Subscribe<Page, AlertArguments>(typeof(HeadlessPlatform), Page.AlertSignalName, (page, args) =>
+            {
+                Alerts.Enqueue(args.Title + ": " + args.Message);
+                Console.WriteLine("[alert] " + args.Title + ": " + args.Message);
+                args.SetResult(args.Cancel == null || AlertAccepts);
+            });
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(typeof(HeadlessPlatform), Page.ActionSheetSignalName, (page, args) =>
+                args.SetResult(args.Buttons.FirstOrDefault() ?? args.Cancel));
+        }
+
+        class Info : DeviceInfo
+        {
+            public override Size PixelScreenSize => new Size(1080, 1920);
+            public override Size ScaledScreenSize => new Size(360, 640);
+            public override double ScalingFactor => 3;
+        }
+
+        class SystemResources : ISystemResourcesProvider
+        {
+            public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+        }
+
+        /// <summary>Keeps Application.Properties in memory for the life of the process.</summary>
+        class PropertyStore : IDeserializer
+        {
+            static IDictionary<string, object> saved = new Dictionary<string, object>();
+            public Task<IDictionary<string, object>> DeserializePropertiesAsync() =>
+                Task.FromResult<IDictionary<string, object>>(new Dictionary<string, object>(saved));
+            public Task SerializePropertiesAsync(IDictionary<string, object> properties)
+            {
+                saved = new Dictionary<string, object>(properties);
+                return Task.CompletedTask;
+            }
+        }
+
+        class HeadlessTicker : Ticker
+        {
+            Timer timer;
+            protected override void EnableTimer() => timer = new Timer(_ => SendSignals(), null, 0, 16);
+            protected override void DisableTimer() => timer?.Dispose();
+        }
+
+        class PlatformServices : IPlatformServices
+        {
+            public bool IsInvokeRequired => false;
+            public OSAppTheme RequestedTheme => OSAppTheme.Light;
+            public string RuntimePlatform => Device.Android;
+            public void BeginInvokeOnMainThread(Action action) => action();
+            public Ticker CreateTicker() => new HeadlessTicker();
+            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+            public string GetHash(string input) => GetMD5Hash(input);
+            public string GetMD5Hash(string input) =>
+                string.Concat(MD5.HashData(Encoding.UTF8.GetBytes(input)).Select(b => b.ToString("x2")));
+            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) =>
+                size switch { NamedSize.Micro => 10, NamedSize.Small => 12, NamedSize.Large => 20, NamedSize.Title => 24, NamedSize.Header => 22, _ => 14 };
+            public Color GetNamedColor(string name) => Color.Default;
+            public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
+                await new HttpClient().GetStreamAsync(uri, cancellationToken);
+            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage headless");
+            public void OpenUriAction(Uri uri) => Console.WriteLine("[open] " + uri);
+            public void StartTimer(TimeSpan interval, Func<bool> callback)
+            {
+                Timer timer = null;
+                timer = new Timer(_ => { if (!callback()) timer.Dispose(); }, null, interval, interval);
+            }
+            public void QuitApplication() { }
+            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
+                new SizeRequest(new Size(Math.Min(widthConstraint, 100), Math.Min(heightConstraint, 40)));
+        }
+    }
+}
