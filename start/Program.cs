@@ -18,6 +18,7 @@ namespace ValvoLix.Start
         {
             HeadlessPlatform.Init();
             var app = new App();
+            HeadlessPlatform.LoadApplication(app);
             // After new App(): ServiceHelper reads Application.Current when first touched.
             string service = (Environment.GetEnvironmentVariable(ServiceSetting) ?? "http://127.0.0.1:5080").TrimEnd('/');
             ServiceHelper.WebServiceURL = service + "/Mobile.svc/";

@@ -17,7 +17,9 @@ namespace ValvoLix.Tests
         {
             Application.Current.Properties["IsAppUserLoggedIn"] = "false";
             Application.Current.SavePropertiesAsync().Wait();
-            return new App();
+            var app = new App();
+            Stubs.Platform.HeadlessPlatform.LoadApplication(app);
+            return app;
         }
 
         internal static LandingPage LogIn(App app, string user)
@@ -49,8 +51,10 @@ namespace ValvoLix.Tests
             var connecting = LogIn(FreshApp(), "connect1");
             Assert.Equal(new[] { "Booking History", "Consignment Booking", "Manifest Booking", "Update Status", "Offload", "Airway Bill" }, Tabs(connecting));
 
+            var nav = (NavigationPage)connecting.Parent;
             connecting.LogoutCommand.Execute(null);
-            Assert.IsType<Login>(connecting.Navigation.NavigationStack.Last());
+            System.Threading.SpinWait.SpinUntil(() => nav.CurrentPage is Login, 5000);
+            Assert.IsType<Login>(nav.CurrentPage);
             Assert.Equal("false", Application.Current.Properties["IsAppUserLoggedIn"]);
         }
 

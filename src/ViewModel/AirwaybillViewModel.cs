@@ -1052,10 +1052,9 @@ namespace ValvoLix.ViewModel
                             origindesc = ObjJSON.origindesc;
                             destinationdesc = ObjJSON.destinationdesc;
                             consignee_name = ObjJSON.consignee_name;
-                            // The backing field is written directly, so mode_of_transport is not
-                            // looked up from ModeOfTransportItemSource and no change notification
-                            // is raised for the description.
-                            modeoftransportdesc = ObjJSON.modeoftransportdesc;
+                            // The description setter also looks mode_of_transport up from
+                            // ModeOfTransportItemSource, so a resave keeps the mode.
+                            mode_of_transportdesc = ObjJSON.modeoftransportdesc;
                             GetSelectedRecordChildDetails();
                             // Stays true if the response is empty or loading throws.
                             isbindingrec = false;

@@ -1,6 +1,5 @@
 using ValvoLix.Helper;
 using ValvoLix.Helpers;
-using ValvoLix.Tablet.Popups;
 using ValvoLix.ViewModel;
 using System;
 using System.Reflection;

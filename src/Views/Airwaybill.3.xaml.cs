@@ -1,5 +1,4 @@
 using ValvoLix.Helper;
-using ValvoLix.Models;
 using Newtonsoft.Json;
 using System;
 using System.Reflection;
@@ -9,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ValvoLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Airwaybill : ContentView
     {
         /// <summary>
@@ -21,6 +19,13 @@ namespace ValvoLix.Views
         /// Holds this type's name for use in log entries.
         /// </summary>
         private static string LogClassName = MethodBase.GetCurrentMethod().DeclaringType.Name.ToString();
+        readonly ServiceHelper objSerHpr = new ServiceHelper();
+        public ValvoLix.Helpers.LoggerHelper ObjLogger = new ValvoLix.Helpers.LoggerHelper();
+        /// <summary>
+        /// Raised while the view model is first bound, so the console/direct selection it brings
+        /// in is not taken for a user's change.
+        /// </summary>
+        private bool isPageLoad = true;
 
         void Button_Clicked(System.Object sender, System.EventArgs e)
         {

@@ -145,6 +145,18 @@ namespace ValvoLix.Views
             }
         }
 
+        private void OnCalcAmount(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "Text" && BindingContext is ConsignmentBookingViewModel)
+                calculateamount();
+        }
+
+        private void OnCalcAmount_OtherCharges(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "Text" && BindingContext is ConsignmentBookingViewModel)
+                calculateamount();
+        }
+
         private void Picker_Focused(object sender, FocusEventArgs e)
         {
 

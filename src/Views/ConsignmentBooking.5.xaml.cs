@@ -1,15 +1,11 @@
 using System.Reflection;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ValvoLix.Models;
-using ValvoLix.ViewModels;
 using ValvoLix.Helper;
 using Acr.UserDialogs;
 using Telerik.XamarinForms.Input;
 using Telerik.XamarinForms.DataGrid;
 using ValvoLix;
-using ValvoLix.Controls;
-using ValvoLix.Services;
 
 namespace ValvoLix.Views
 {

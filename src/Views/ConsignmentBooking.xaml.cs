@@ -6,7 +6,6 @@ using ValvoLix.Helpers;
 using ValvoLix.ViewModel;
 using Telerik.XamarinForms.Input;
 using Telerik.XamarinForms.DataGrid;
-using Std = ValvoLix.Models;
 using System.Collections.ObjectModel;
 using System.Reflection;
 using Xamarin.Forms;

@@ -1,31 +1,23 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ValvoLix.Helpers.Domain;
-using ValvoLix.Helpers.Service;
-using ValvoLix.MyControls;
 using Acr.UserDialogs;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
-using ValvoLix.ConsignmentwiseReport.Models;
-using ValvoLix.ConsignmentwiseReport;
-using ValvoLix.Views.ConsignmentCreation;
 using Telerik.XamarinForms.DataControls;
-using ValvoLix.Views.ConsignmentwiseReport.Class;
 using Telerik.XamarinForms.DataControls.ListView;
 
 namespace ValvoLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ConsignmentHistory : ContentView
 	{
+        DataTemplate dataTemplate;
+
         /// <summary>
         /// Builds the per-item template for the consignment list before Init runs, so the template
         /// already exists when Init is called.
         /// </summary>
-        public ConsignmentHistory ()
+        private void InitPickupTemplate()
 		{
-			InitializeComponent ();
-
             // The factory runs once per realized item, so each card gets its own controls rather
             // than sharing one view tree between rows.
             dataTemplate = new DataTemplate(() =>
@@ -203,6 +195,14 @@ namespace ValvoLix.Views
             // Init is called only after dataTemplate is assigned, so anything in it that reads the
             // template sees the finished value.
             Init();
+        }
+
+        /// <summary>
+        /// Pickup and delivery rows show the consignee address, so both lists take this template.
+        /// </summary>
+        private void Init()
+        {
+            PickupList.ItemTemplate = DeliveryList.ItemTemplate = dataTemplate;
         }
     }
 }

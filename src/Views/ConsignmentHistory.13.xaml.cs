@@ -1,24 +1,13 @@
-using ValvoLix.MVVM.ViewModels;
 using Telerik.XamarinForms.DataControls.ListView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ValvoLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConsignmentHistory : ContentView
     {
-        public ConsignmentHistory()
-        {
-            InitializeComponent();
-
-            // Each instance of this view gets its own view model, so it does not share state with
-            // other instances.
-            this.BindingContext = new ConsignmentHistoryViewModel();
-        }
-
-        // Item template of the consignment list: one card per consignment.
-        private static object CreateConsignmentCell()
+        // Item template of the manifest list: one card per manifest.
+        private static object CreateManifestCell()
         {
             var card = new StackLayout
             {
@@ -30,50 +19,14 @@ namespace ValvoLix.Views
 
             // Row heights add up to 17 + 4 × 16 = 81, which fits inside the card's 110 height
             // minus 10 of vertical padding, leaving 19 spare.
-            card.Children.Add(CreateDetailRow("AWB No: ", "airwaybill_no", 13, 17));
-            card.Children.Add(CreateDetailRow("Departure Date: ", "departure_date", 12, 16));
-            card.Children.Add(CreateDetailRow("Carrier No: ", "carrier_number", 12, 16));
-            card.Children.Add(CreateDetailRow("From-To: ", "origin_code", 12, 16));
+            card.Children.Add(CreateDetailRow("Manifest No: ", "manifest_number", 13, 17));
+            card.Children.Add(CreateDetailRow("Pickup Date: ", "pickup_datetime", 12, 16));
+            card.Children.Add(CreateDetailRow("No of Pieces: ", "no_of_pieces", 12, 16));
+            card.Children.Add(CreateDetailRow("From-To: ", "origindesc", 12, 16));
             card.Children.Add(CreateDetailRow("Status: ", "status", 12, 16));
 
             // The Telerik list view expects its item views wrapped in a ListViewTemplateCell.
             return new ListViewTemplateCell { View = card };
-        }
-
-        /// <summary>
-        /// Builds a bold caption followed by a label bound to the given path, both at the same font
-        /// size.
-        /// </summary>
-        private static StackLayout CreateDetailRow(string caption, string bindingPath, double fontSize, double height)
-        {
-            var row = new StackLayout
-            {
-                Orientation = StackOrientation.Horizontal,
-                Margin = new Thickness(0),
-                Padding = new Thickness(0),
-                HeightRequest = height
-            };
-
-            row.Children.Add(new Label
-            {
-                Text = caption,
-                FontAttributes = FontAttributes.Bold,
-                TextColor = Color.Black,
-                FontSize = fontSize
-            });
-
-            var value = new Label
-            {
-                FontAttributes = FontAttributes.None,
-                TextColor = Color.Black,
-                FontSize = fontSize
-            };
-            // The path is resolved against each item's binding context, so it must match a
-            // property name on the consignment item, or the label stays empty.
-            value.SetBinding(Label.TextProperty, bindingPath);
-            row.Children.Add(value);
-
-            return row;
         }
     }
 }

@@ -1,17 +1,12 @@
 using ValvoLix.Helper;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ValvoLix.ELRIVIO_BSL;
-using ValvoLix.ELRIVIO_DAL;
 using Telerik.XamarinForms.DataControls;
 using Telerik.XamarinForms.DataControls.ListView;
-using ValvoLix.Models;
 using System.Reflection;
-using ValvoLix.DBInterface;
 
 namespace ValvoLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConsignmentHistory : ContentView
     {
 

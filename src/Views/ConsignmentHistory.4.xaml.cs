@@ -1,18 +1,12 @@
-using ValvoLix.AppStyles;
 using Telerik.XamarinForms.DataControls.ListView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ValvoLix.Views
 {    
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [XamlFilePath("Views\\ConsignmentHistory.xaml")]
     public partial class ConsignmentHistory : ContentView
     {
-        public ConsignmentHistory()
-        {
-        }
-
         /// <summary>
         /// Builds one card per history item; every bound label reads from the item the list assigns
         /// as BindingContext.

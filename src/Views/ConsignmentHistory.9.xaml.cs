@@ -1,5 +1,3 @@
-using ValvoLix.Models;
-using ValvoLix.Services;
 using Telerik.XamarinForms.DataControls.ListView;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -7,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ValvoLix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ConsignmentHistory : ContentView
 	{
-        public ConsignmentHistory()
-		{
-            InitializeComponent();
-        }
-
         private static DataTemplate CreateConsignmentTemplate()
         {
             // The lambda runs for each cell created, so no two cells share view instances.

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ValvoLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConsignmentHistory : ContentView
     {
     }

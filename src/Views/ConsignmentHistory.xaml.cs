@@ -18,13 +18,9 @@ namespace ValvoLix.Views
 
         public LoggerHelper ObjLogger = new LoggerHelper();
 
-        static string LogClassName;
-        static string userid;
         ServiceHelper objSerHpr = new ServiceHelper();
         public ConsignmentHistory()
         {
-            // LogClassName and userid are static and never assigned in this class, so these
-            // entries carry whatever values were stored there before.
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
 
             try
@@ -145,7 +141,7 @@ namespace ValvoLix.Views
                     }
                     else if (AWBList.SelectedItem != null && slideView.SelectedIndex == 2)
                     {
-                        AirwaybillViewModel.Selected_Id = ((AWBRecordDet)AWBList.SelectedItem).airwaybill_id;
+                        AirwaybillViewModel.Selected_Id = ((mobile_awbhistory)AWBList.SelectedItem).airwaybill_id;
                         
                     }
 
@@ -190,7 +186,7 @@ namespace ValvoLix.Views
                     {
                         // Receiving staff only open air waybills, so only the air waybill id is
                         // set here.
-                        AirwaybillViewModel.Selected_Id = ((AWBRecordDet)AWBReceivingList.SelectedItem).airwaybill_id;
+                        AirwaybillViewModel.Selected_Id = ((mobile_awbhistory)AWBReceivingList.SelectedItem).airwaybill_id;
                         Device.BeginInvokeOnMainThread(async () =>
                         {
                             LandingPage landing = (LandingPage)Navigation.NavigationStack.LastOrDefault();

@@ -1,6 +1,3 @@
-using ValvoLix.CTO;
-using ValvoLix.DTO.Response;
-using ValvoLix.Services;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using System;

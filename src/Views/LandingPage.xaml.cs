@@ -280,7 +280,7 @@ namespace ValvoLix.Views
                         newTab.Content = ViewScanStatus;
                         break;
                     case "Airwaybill":
-                        var ViewAwbill = new Airwaybill();
+                        var ViewAwbill = new Airwaybill(new AirwaybillViewModel());
                         newTab.Content = ViewAwbill;
                         break;
                 }

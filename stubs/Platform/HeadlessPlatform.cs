@@ -43,6 +43,26 @@ namespace Stubs.Platform
                 args.SetResult(args.Buttons.FirstOrDefault() ?? args.Cancel));
         }
 
+        /// <summary>
+        /// Hosts the app as the phone's activity would: every page it shows, now or later,
+        /// counts as on screen, so alerts and navigation run.
+        /// </summary>
+        public static void LoadApplication(Application app)
+        {
+            app.DescendantAdded += (sender, e) => Enable(e.Element);
+            app.ModalPushing += (sender, e) => Enable(e.Modal);
+            Enable(app.MainPage);
+        }
+
+        static readonly PropertyInfo platformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+
+        static void Enable(Element element)
+        {
+            if (element == null) return;
+            if (element is VisualElement visual) platformEnabled.SetValue(visual, true);
+            foreach (var child in element.LogicalChildren) Enable(child);
+        }
+
         class Info : DeviceInfo
         {
             public override Size PixelScreenSize => new Size(1080, 1920);
