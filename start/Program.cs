@@ -17,6 +17,7 @@ namespace ValvoLix.Start
         public static App Start()
         {
             HeadlessPlatform.Init();
+            DependencyService.Register<ISystemHelper, SystemHelper>();
             var app = new App();
             HeadlessPlatform.LoadApplication(app);
             // After new App(): ServiceHelper reads Application.Current when first touched.

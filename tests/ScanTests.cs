@@ -1,0 +1,157 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using SignaturePad.Forms;
+using Stubs.Platform;
+using Telerik.XamarinForms.Input;
+using Telerik.XamarinForms.Primitives;
+using ValvoLix.Helper;
+using ValvoLix.ViewModel;
+using ValvoLix.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ValvoLix.Tests
+{
+    [Collection("app")]
+    public class ScanTests
+    {
+        public ScanTests(AppFixture fixture) { }
+
+        static ResponseResult SaveConsignment(string consignee) =>
+            new ServiceHelper().SaveData(Constants.Srv_SaveConsg, new JObject { ["consignee_name"] = consignee, ["createby"] = 301 }.ToString());
+
+        static JObject Stored(int id) =>
+            JObject.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetConsgRecDetails + id));
+
+        /// <summary>Puts the number's barcode, drawn by the app's system helper, in front of the scanner.</summary>
+        static void ShowBarcode(string number)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "scan-" + number + ".bmp");
+            using (var image = DependencyService.Get<ISystemHelper>().GanerateBarcodetoImageStream(number))
+            using (var fs = File.Create(file)) image.CopyTo(fs);
+            Environment.SetEnvironmentVariable(ZXing.Mobile.MobileBarcodeScanner.ImageEnvironmentVariable, file);
+        }
+
+        /// <summary>Logs in and opens the Update Status tab, which scans at once.</summary>
+        static ScanAndUpdateStatus OpenScan(string user, out LandingPage landing)
+        {
+            landing = LoginTests.LogIn(LoginTests.FreshApp(), user);
+            var tabs = landing.FindByName<RadTabView>("tabView");
+            var tab = tabs.Items.First(t => t.HeaderText == "Update Status");
+            tabs.SelectedItem = tab;
+            return (ScanAndUpdateStatus)tab.Content;
+        }
+
+        static bool AlertShown(string alert) => SpinWait.SpinUntil(() => HeadlessPlatform.Alerts.Contains(alert), 10000);
+
+        static void SignAndPress(ScanAndUpdateStatus scan, string remarks, string button)
+        {
+            scan.FindByName<RadEntry>("Remarks").Text = remarks;
+            scan.FindByName<Button>("BtnSignature").SendClicked();
+            scan.FindByName<SignaturePadView>("SignatureView").AddStroke(new Point(5, 5), new Point(60, 30), new Point(90, 10));
+            scan.FindByName<Button>("btnProceed").SendClicked();
+            SpinWait.SpinUntil(() => scan.FindByName<Button>(button).IsVisible, 5000);
+            scan.FindByName<Button>(button).SendClicked();
+        }
+
+        [Fact]
+        public void DeliverPersonScansTwoConsignmentsAndTheirSignedStatusesAreStored()
+        {
+            var first = SaveConsignment("Scan One");
+            var second = SaveConsignment("Scan Two");
+            while (HeadlessPlatform.Alerts.TryDequeue(out _)) { }
+
+            ShowBarcode(first.responsetxt);
+            var scan = OpenScan("deliver1", out var landing);
+            SpinWait.SpinUntil(() => scan.FindByName<Label>("ScannedCode").Text == first.responsetxt, 5000);
+            Assert.Equal(Constants.Msg_BarcodeSuccess, scan.FindByName<Label>("Message").Text);
+            SignAndPress(scan, "left at door", "BtnDeliveredStatus");
+            Assert.True(AlertShown("Success: " + Constants.Msg_StatusUpdated));
+            SpinWait.SpinUntil(() => string.IsNullOrEmpty(scan.FindByName<Label>("ScannedCode").Text), 5000);
+
+            while (HeadlessPlatform.Alerts.TryDequeue(out _)) { }
+            ShowBarcode(second.responsetxt);
+            landing.ToolbarItems.First(t => t.Text == "Scan").Command.Execute(null);
+            SpinWait.SpinUntil(() => scan.FindByName<Label>("ScannedCode").Text == second.responsetxt, 5000);
+            SignAndPress(scan, "nobody home", "BtnReturnedStatus");
+            Assert.True(AlertShown("Success: " + Constants.Msg_StatusUpdated));
+
+            var delivered = Stored(first.code);
+            Assert.Equal("DEL", (string)delivered["status_code"]);
+            Assert.Equal("left at door", (string)delivered["history"].Last["remarks"]);
+            Assert.True((bool)delivered["has_signature"]);
+            Assert.Equal("RTD", (string)Stored(second.code)["status_code"]);
+        }
+
+        [Fact]
+        public void ConnectingPersonScanOfAnAirwayBillDepartsItsConsignment()
+        {
+            var consignment = SaveConsignment("Scan Departs");
+            var service = new ServiceHelper();
+            var manifest = service.SaveData(Constants.Srv_SaveManifest, new JObject { ["createby"] = 301 }.ToString());
+            service.SaveData(Constants.Srv_SaveManifestChild, new JArray(new JObject { ["ManifestNumberId"] = manifest.code, ["ConsignmentNumber"] = consignment.responsetxt }).ToString());
+            string awbNo = "SCAN" + DateTime.UtcNow.Ticks % 1000000;
+            var awb = service.SaveData(Constants.Srv_SaveAWB, new JObject { ["airwaybill_no"] = awbNo, ["createby"] = 301 }.ToString());
+            service.SaveData(Constants.Srv_SaveAWBChild, new JArray(new JObject { ["awb_id"] = awb.code, ["manifest_number"] = manifest.responsetxt }).ToString());
+            while (HeadlessPlatform.Alerts.TryDequeue(out _)) { }
+
+            ShowBarcode(awbNo);
+            var scan = OpenScan("connect1", out _);
+            SpinWait.SpinUntil(() => scan.FindByName<Button>("BtnStatus").IsVisible, 5000);
+            scan.FindByName<RadEntry>("Remarks").Text = "on flight";
+            scan.FindByName<Button>("BtnStatus").SendClicked();
+
+            Assert.True(AlertShown("Success: " + Constants.Msg_StatusUpdated));
+            Assert.Equal("DP", (string)Stored(consignment.code)["status_code"]);
+        }
+
+        [Fact]
+        public void UnknownNumberIsRefusedWithThePageMessage()
+        {
+            ShowBarcode("CN999999");
+            var scan = OpenScan("deliver1", out _);
+            SpinWait.SpinUntil(() => scan.FindByName<Label>("ScannedCode").Text == "CN999999", 5000);
+            Assert.Equal(Constants.Msg_BarcodeConsignmentFailed, scan.FindByName<Label>("Message").Text);
+            Assert.False(scan.FindByName<Button>("BtnSignature").IsVisible);
+        }
+
+        [Fact]
+        public void CancelledScanLeavesThePageAsItWas()
+        {
+            Environment.SetEnvironmentVariable(ZXing.Mobile.MobileBarcodeScanner.ImageEnvironmentVariable, null);
+            var scan = OpenScan("receive1", out _);
+            Assert.Equal("Scan Barcode", scan.FindByName<Label>("Message").Text);
+            Assert.True(string.IsNullOrEmpty(scan.FindByName<Label>("ScannedCode").Text));
+            Assert.False(scan.FindByName<Button>("BtnStatus").IsVisible);
+        }
+
+        [Fact]
+        public void GeneratePdfWritesTheConsignmentPdfAndOpensIt()
+        {
+            var consignment = SaveConsignment("Scan Pdf");
+            var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
+            ConsignmentBookingViewModel.SelectedConsign_Id = consignment.code;
+            landing.EditCommand.Execute(null);
+            ConsignmentBookingViewModel.SelectedConsign_Id = -1;
+            string file = Path.Combine(Path.GetTempPath(), consignment.code + ".pdf");
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                landing.ToolbarItems.First(t => t.Text == "Generate PDF").Command.Execute(null);
+                SpinWait.SpinUntil(() => output.ToString().Contains("PDF: " + file), 10000);
+            }
+            finally { Console.SetOut(console); }
+
+            Assert.Contains("PDF: " + file, output.ToString());
+            string pdf = Encoding.Latin1.GetString(File.ReadAllBytes(file));
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains(consignment.responsetxt, pdf);
+        }
+    }
+}
