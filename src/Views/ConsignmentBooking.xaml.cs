@@ -204,9 +204,8 @@ namespace ValvoLix.Views
                     // Booking date uses device local time, not UTC.
                     objvm.booking_date = System.DateTime.Now;
                     objvm.status = Constants.NewBookingStatus;
-                    // This assigns a fresh volumetric grid to the vm field, not to objvm, so the
-                    // bound form does not see this collection.
-                    vm.GridSource =new ObservableCollection<VolumetricGridSelection>() ;
+                    // The bound form gets a fresh volumetric grid.
+                    objvm.GridSource =new ObservableCollection<VolumetricGridSelection>() ;
                     objvm.is_volumetric = "Yes";
                     // Chargeable weight starts as the string "0" rather than a number, matching
                     // the string-typed field.
