@@ -1,0 +1,152 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using Stubs.Platform;
+using Telerik.XamarinForms.DataGrid;
+using Telerik.XamarinForms.Input;
+using Telerik.XamarinForms.Primitives;
+using ValvoLix.Helper;
+using ValvoLix.ViewModel;
+using ValvoLix.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ValvoLix.Tests
+{
+    [Collection("app")]
+    public class BookingTests
+    {
+        public BookingTests(AppFixture fixture) { }
+
+        /// <summary>Logs in and opens a new booking from the landing page's Consignment Booking tab.</summary>
+        static ConsignmentBooking OpenBooking(out LandingPage landing)
+        {
+            landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
+            var tabs = landing.FindByName<RadTabView>("tabView");
+            tabs.SelectedItem = tabs.Items.First(t => t.HeaderText == "Consignment Booking");
+            return (ConsignmentBooking)((TabViewItem)tabs.SelectedItem).Content;
+        }
+
+        /// <summary>Focuses and leaves a control, as the user moving on to the next field does.</summary>
+        static void Leave(VisualElement view)
+        {
+            var key = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
+            ((IElementController)view).SetValueFromRenderer(key, true);
+            ((IElementController)view).SetValueFromRenderer(key, false);
+        }
+
+        static void Pick(ConsignmentBooking page, string picker, string text)
+        {
+            var control = page.FindByName<Picker>(picker);
+            control.SelectedItem = text;
+            Leave(control);
+        }
+
+        static void Type(ConsignmentBooking page, string entry, string text)
+        {
+            var control = page.FindByName<RadEntry>(entry);
+            control.Text = text;
+            Leave(control);
+        }
+
+        static void Press(ConsignmentBooking page, string button) => ((IButtonController)page.FindByName<ImageButton>(button)).SendClicked();
+
+        static string SaveAndWaitForAlert(LandingPage landing)
+        {
+            while (HeadlessPlatform.Alerts.TryDequeue(out _)) { }
+            landing.ToolbarItems.First(t => t.Text == "Save").Command.Execute(null);
+            string alert = null;
+            SpinWait.SpinUntil(() => HeadlessPlatform.Alerts.TryDequeue(out alert), 20000);
+            return alert;
+        }
+
+        static JArray Records() => JArray.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetConsgLstRec));
+
+        [Fact]
+        public void BookingWithTwoDimensionRowsIsSavedWithItsChargesAndReopens()
+        {
+            var page = OpenBooking(out var landing);
+            Pick(page, "Consignors", "Acme Traders");
+            Pick(page, "Origin", "Bengaluru");
+            Pick(page, "Destination", "New Delhi");
+            Pick(page, "ConsoleDirect", "Direct");
+            Pick(page, "CarrierName", "Sky Cargo");
+            Pick(page, "CarrierNo", "SC101");
+            Type(page, "Consigneenm", "Ravi Kumar");
+            Type(page, "ContactNo", "9876501234");
+            page.FindByName<Editor>("Consigneeadd").Text = "12 MG Road";
+            Type(page, "Natureofgoods", "Books");
+            Pick(page, "Modeoftransport", "Airways");
+            Pick(page, "Modeofpayment", "Credit");
+            Pick(page, "Natureofpackages", "Carton");
+            Type(page, "NoOfPieces", "5");
+            Type(page, "ActualWt", "20");
+            Press(page, "AddVol");
+            Press(page, "AddVol");
+            var rows = (ObservableCollection<VolumetricGridSelection>)page.FindByName<RadDataGrid>("grdData").ItemsSource;
+            (rows[0].Length, rows[0].Width, rows[0].Height, rows[0].NoofPieces) = (50, 40, 30, 2);
+            (rows[1].Length, rows[1].Width, rows[1].Height, rows[1].NoofPieces) = (60, 50, 40, 3);
+            Press(page, "UpdateVol");
+
+            var vm = (ConsignmentBookingViewModel)page.BindingContext;
+            Assert.Equal("9876543210", vm.consignor_contact_no);
+            Assert.Equal("60", vm.total_weight);
+            Assert.Equal(55m, vm.basic_rate);
+            Assert.Equal(3894m, vm.total_amount);
+
+            string alert = SaveAndWaitForAlert(landing);
+            Assert.StartsWith("Success: CN", alert);
+            string number = alert.Split(' ')[1];
+            var record = (JObject)Records().First(r => (string)r["consignment_number"] == number);
+            long id = (long)record["consignment_id"];
+            var stored = JObject.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetConsgRecDetails + id));
+            Assert.Equal("Ravi Kumar", (string)stored["consignee_name"]);
+            Assert.Equal("SC101", (string)stored["carriernumber"]);
+            Assert.Equal(3894m, (decimal)stored["total_amount"]);
+            Assert.Equal(2, JArray.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetConsignmentRecChildDetails + id)).Count);
+
+            ConsignmentBookingViewModel.SelectedConsign_Id = id;
+            var reopened = new ConsignmentBookingViewModel();
+            Assert.Equal(number, reopened.consignment_number);
+            Assert.Equal("Ravi Kumar", reopened.consignee_name);
+            Assert.Equal("New Delhi", reopened.destinationdesc);
+            Assert.Equal(3894m, reopened.total_amount);
+            Assert.Equal(new[] { 2, 3 }, reopened.GridSource.Select(r => r.NoofPieces));
+        }
+
+        [Fact]
+        public void MissingFieldOrUnmatchedPiecesShowThePageMessageAndSaveNothing()
+        {
+            var page = OpenBooking(out var landing);
+            int before = Records().Count;
+            Type(page, "ContactNo", "9876501234");
+            Type(page, "NoOfPieces", "4");
+            Press(page, "AddVol");
+            ((ObservableCollection<VolumetricGridSelection>)page.FindByName<RadDataGrid>("grdData").ItemsSource)[0].NoofPieces = 3;
+            Assert.Equal("Error: " + Constants.Msg_NoofPiecesValidation, SaveAndWaitForAlert(landing));
+
+            ((ConsignmentBookingViewModel)page.BindingContext).GridSource[0].NoofPieces = 4;
+            Assert.Equal("Error: " + Constants.Msg_AllMandatory, SaveAndWaitForAlert(landing));
+            Assert.Equal(before, Records().Count);
+        }
+
+        [Fact]
+        public void PickupAndCancelOfAnOpenedBookingChangeItsStoredStatus()
+        {
+            var landing = LoginTests.LogIn(LoginTests.FreshApp(), "pickup1");
+            foreach (var (button, code) in new[] { ("Pickup", "PU"), ("Cancel", "BC") })
+            {
+                var saved = new ServiceHelper().SaveData(Constants.Srv_SaveConsg, new JObject { ["consignee_name"] = button, ["status"] = Constants.NewBookingStatus, ["createby"] = 302 }.ToString());
+                ConsignmentBookingViewModel.SelectedConsign_Id = saved.code;
+                landing.EditCommand.Execute(null);
+                while (HeadlessPlatform.Alerts.TryDequeue(out _)) { }
+                landing.ToolbarItems.First(t => t.Text == button).Command.Execute(null);
+                SpinWait.SpinUntil(() => !HeadlessPlatform.Alerts.IsEmpty, 10000);
+                var stored = JObject.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetConsgRecDetails + saved.code));
+                Assert.Equal(code, (string)stored["status_code"]);
+            }
+        }
+    }
+}
