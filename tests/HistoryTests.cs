@@ -25,6 +25,7 @@ namespace ValvoLix.Tests
             string first = Save(Constants.Srv_SaveConsg, new JObject { ["consignee_name"] = "History One", ["createby"] = 301 });
             string second = Save(Constants.Srv_SaveConsg, new JObject { ["consignee_name"] = "History Two", ["createby"] = 301 });
             string manifest = Save(Constants.Srv_SaveManifest, new JObject { ["remarks"] = "history", ["createby"] = 301 });
+            string awb = Save(Constants.Srv_SaveAWB, new JObject { ["airwaybill_no"] = "HIS-" + System.Guid.NewGuid().ToString("N").Substring(0, 6), ["createby"] = 301 });
 
             var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
             var tabs = landing.FindByName<RadTabView>("tabView");
@@ -33,6 +34,7 @@ namespace ValvoLix.Tests
             Assert.Contains(first, vm.ConsignmentData.Select(c => c.consignment_number));
             Assert.Contains(second, vm.ConsignmentData.Select(c => c.consignment_number));
             Assert.Contains(manifest, vm.ManifestDetails.Select(m => m.manifest_number));
+            Assert.Contains(awb, vm.AWBDetails.Select(a => a.airwaybill_no));
 
             var list = history.FindByName<RadListView>("ConsignmentList") ?? (RadListView)history.GetType()
                 .GetField("ConsignmentList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(history);
