@@ -81,7 +81,7 @@ namespace ValvoLix.Tests
             }
             Assert.Equal(new int?[] { 3, 4 }, vm.GridSource.Select(g => g.no_of_pieces));
 
-            vm.SaveCommand.Execute(null);
+            landing.ToolbarItems.First(t => t.Text == "Save").Command.Execute(null);
             SpinWait.SpinUntil(() => vm.airwaybill_no == "", 10000);
             var tabs = landing.FindByName<RadTabView>("tabView");
             Assert.Same(tabs.Items[0], tabs.SelectedItem);
@@ -136,6 +136,21 @@ namespace ValvoLix.Tests
             Assert.Equal("900", vm.airway_charge);
             Assert.Equal("425", vm.basic_amount);
             Assert.Equal("20121.50", vm.total_charge);
+        }
+    
+        [Fact]
+        public void ReceivingStaffGetAReadOnlyBillWithReceivedDate()
+        {
+            var landing = LoginTests.LogIn(LoginTests.FreshApp(), "receive1");
+            var tabs = landing.FindByName<RadTabView>("tabView");
+            tabs.SelectedItem = tabs.Items[1];
+            var page = (Airwaybill)tabs.Items[1].Content;
+            Assert.False(((AirwaybillViewModel)page.BindingContext).IsEditable);
+            Assert.True(Field<Telerik.XamarinForms.Input.RadEntry>(page, "ArrivalDt").IsVisible);
+            Assert.False(Field<Telerik.XamarinForms.Input.RadEntry>(page, "BillDt").IsVisible);
+            Assert.Equal(0, Field<RowDefinition>(page, "Row26").Height.Value);
+            Assert.Contains(landing.ToolbarItems, t => t.Text == "Logout");
+            Assert.DoesNotContain(landing.ToolbarItems, t => t.Text == "Save");
         }
     }
 }
