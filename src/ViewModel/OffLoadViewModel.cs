@@ -541,7 +541,7 @@ namespace ValvoLix.ViewModel
                 {
                     // The alert appears only when a number is missing and the remarks are also
                     // empty. With remarks entered, the save goes ahead.
-                    if (string.IsNullOrEmpty(manifest_number) || string.IsNullOrEmpty(airwaybill_no) || string.IsNullOrEmpty(airwaybill_no))
+                    if (string.IsNullOrEmpty(manifest_number) || string.IsNullOrEmpty(airwaybill_no) || string.IsNullOrEmpty(consignment_no))
                     {
                         if (string.IsNullOrEmpty(remarks))
                         {

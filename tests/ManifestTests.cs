@@ -1,0 +1,138 @@
+using System.Linq;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using Telerik.XamarinForms.Primitives;
+using ValvoLix.Helper;
+using ValvoLix.ViewModel;
+using ValvoLix.Views;
+using Xamarin.Forms;
+using Xunit;
+using Alerts = Stubs.Platform.HeadlessPlatform;
+
+namespace ValvoLix.Tests
+{
+    [Collection("app")]
+    public class ManifestTests
+    {
+        public ManifestTests(AppFixture fixture) { }
+
+        static string Consignment(string consignee, int pieces, string weight) =>
+            HistoryTests.Save(Constants.Srv_SaveConsg, new JObject
+            {
+                ["consignee_name"] = consignee, ["consignor_id"] = 1, ["origin"] = 2, ["destination"] = 3,
+                ["no_of_pieces"] = pieces, ["total_weight"] = weight, ["createby"] = 301
+            });
+
+        static string Alert(int before)
+        {
+            SpinWait.SpinUntil(() => Alerts.Alerts.Count > before, 10000);
+            return Alerts.Alerts.ElementAtOrDefault(before);
+        }
+
+        static ManifestViewModel NewManifest(LandingPage landing, RadTabView tabs)
+        {
+            landing.CreateNewManifestCommand.Execute(null);
+            var vm = (ManifestViewModel)tabs.Items[2].Content.BindingContext;
+            vm.origindesc = "New Delhi";
+            vm.destinationdesc = "Mumbai";
+            vm.mode_of_transportdesc = "Road";
+            return vm;
+        }
+
+        [Fact]
+        public void ManifestOverTwoConsignmentsIsSavedAndReopened()
+        {
+            string first = Consignment("Manifest One", 3, "1.5");
+            string second = Consignment("Manifest Two", 2, "2.25");
+            var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
+            var tabs = landing.FindByName<RadTabView>("tabView");
+            var vm = NewManifest(landing, tabs);
+            Assert.Contains(first, vm.ConsignmentList);
+            Assert.Contains(second, vm.ConsignmentList);
+            foreach (var no in new[] { first, second })
+            {
+                vm.consignment_no = no;
+                vm.AddConsignmentCommand.Execute(null);
+            }
+            Assert.Equal(new[] { first, second }, vm.GridSource.Select(r => r.ConsignmentNumber));
+            Assert.Equal("5", vm.no_of_pieces);
+            Assert.Equal("3.75", vm.weight);
+            string remarks = "two consignments " + first;
+            vm.remarks = remarks;
+
+            int before = Alerts.Alerts.Count;
+            vm.SaveCommand.Execute(null);
+            Assert.Equal("Success: " + Constants.Msg_Saved_Success, Alert(before));
+
+            var stored = JArray.Parse(new ServiceHelper().GetWebServiceJsonResponse("GetManifestRecords"))
+                .Single(m => (string)m["remarks"] == remarks);
+            Assert.Equal("5", (string)stored["no_of_pieces"]);
+            ManifestViewModel.Selected_Id = (long)stored["manifest_id"];
+            landing.EditCommand.Execute(null);
+            var reopened = (ManifestViewModel)((Manifest)tabs.Items[2].Content).BindingContext;
+            Assert.Equal((string)stored["manifest_number"], reopened.manifest_number);
+            Assert.Equal(new[] { first, second }, reopened.GridSource.Select(r => r.ConsignmentNumber));
+            Assert.Equal("5", reopened.no_of_pieces);
+            Assert.Equal("3.75", reopened.weight);
+            Assert.Equal("Road", reopened.mode_of_transportdesc);
+
+            before = Alerts.Alerts.Count;
+            reopened.SaveCommand.Execute(null);
+            Assert.Equal("Success: " + Constants.Msg_Saved_Success, Alert(before));
+            stored = JObject.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetManifestRecDetails + stored["manifest_id"]));
+            Assert.Equal(new[] { "New Delhi", "Mumbai", "Road" }, new[] { "origindesc", "destinationdesc", "mode_of_transportdesc" }.Select(k => (string)stored[k]));
+        }
+
+        [Fact]
+        public void SavingWithoutConsignmentShowsTheLinkMessage()
+        {
+            var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
+            var vm = NewManifest(landing, landing.FindByName<RadTabView>("tabView"));
+            vm.no_of_pieces = "1";
+            vm.weight = "1";
+            int before = Alerts.Alerts.Count;
+            vm.SaveCommand.Execute(null);
+            Assert.Equal(Constants.Msg_Heading_Error + ": " + Constants.Msg_ConsMandatory, Alert(before));
+        }
+
+        [Fact]
+        public void OffloadOfAConsignmentIsStored()
+        {
+            string no = Consignment("Offload One", 1, "4");
+            var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
+            var tabs = landing.FindByName<RadTabView>("tabView");
+            var vm = NewManifest(landing, tabs);
+            vm.consignment_no = no;
+            vm.AddConsignmentCommand.Execute(null);
+            int before = Alerts.Alerts.Count;
+            vm.SaveCommand.Execute(null);
+            Alert(before);
+
+            tabs.SelectedItem = tabs.Items[4];
+            var offload = (OffLoadViewModel)((OffLoad)tabs.Items[4].Content).BindingContext;
+            Assert.Contains(no, offload.CnsigNoList);
+            offload.consignment_no = no;
+            Assert.StartsWith("MF", offload.manifest_number);
+            offload.remarks = "damaged";
+            before = Alerts.Alerts.Count;
+            offload.SaveCommand.Execute(null);
+            Assert.Equal("Success: " + Constants.Msg_Saved_Success, Alert(before));
+            var stored = JArray.Parse(new ServiceHelper().GetWebServiceJsonResponse("GetConsignmentRecords"))
+                .Single(c => (string)c["consignment_number"] == no);
+            Assert.Equal("damaged", (string)stored["offload_remarks"]);
+            Assert.Equal("OFF", (string)stored["status_code"]);
+        }
+
+        [Fact]
+        public void OffloadWithoutNumbersOrRemarksShowsTheMandatoryMessage()
+        {
+            var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
+            var tabs = landing.FindByName<RadTabView>("tabView");
+            tabs.SelectedItem = tabs.Items[4];
+            var offload = (OffLoadViewModel)((OffLoad)tabs.Items[4].Content).BindingContext;
+            int before = Alerts.Alerts.Count;
+            offload.SaveCommand.Execute(null);
+            Assert.Equal(Constants.Msg_Heading_Error + ": " + Constants.Msg_AllMandatory, Alert(before));
+        }
+    }
+}
