@@ -134,5 +134,27 @@ namespace ValvoLix.Tests
             offload.SaveCommand.Execute(null);
             Assert.Equal(Constants.Msg_Heading_Error + ": " + Constants.Msg_AllMandatory, Alert(before));
         }
+
+        [Fact]
+        public void RemovingALinkedConsignmentTakesItOffTheTotals()
+        {
+            string first = Consignment("Remove One", 4, "2.5");
+            string second = Consignment("Remove Two", 1, "1");
+            var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
+            var tabs = landing.FindByName<RadTabView>("tabView");
+            var vm = NewManifest(landing, tabs);
+            foreach (var no in new[] { first, second })
+            {
+                vm.consignment_no = no;
+                vm.AddConsignmentCommand.Execute(null);
+            }
+            var page = (Manifest)tabs.Items[2].Content;
+            page.FindByName<Telerik.XamarinForms.DataGrid.RadDataGrid>("grdData").SelectedItem = vm.GridSource[0];
+            ((IButtonController)page.FindByName<ImageButton>("RemoveConsig")).SendClicked();
+            Assert.Equal(new[] { second }, vm.GridSource.Select(r => r.ConsignmentNumber));
+            Assert.Equal("1", vm.no_of_pieces);
+            Assert.Equal("1.0", vm.weight);
+            Assert.Contains(first, vm.ConsignmentList);
+        }
     }
 }
