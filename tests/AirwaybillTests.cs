@@ -21,7 +21,7 @@ namespace ValvoLix.Tests
             .GetField("IsFocusedPropertyKey", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
 
         /// <summary>The user leaves a field, as the platform reports it.</summary>
-        static void Leave(VisualElement field)
+        internal static void Leave(VisualElement field)
         {
             field.SetValue(focusedKey, true);
             field.SetValue(focusedKey, false);

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using Stubs.Platform;
@@ -29,26 +28,18 @@ namespace ValvoLix.Tests
             return (ConsignmentBooking)((TabViewItem)tabs.SelectedItem).Content;
         }
 
-        /// <summary>Focuses and leaves a control, as the user moving on to the next field does.</summary>
-        static void Leave(VisualElement view)
-        {
-            var key = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
-            ((IElementController)view).SetValueFromRenderer(key, true);
-            ((IElementController)view).SetValueFromRenderer(key, false);
-        }
-
         static void Pick(ConsignmentBooking page, string picker, string text)
         {
             var control = page.FindByName<Picker>(picker);
             control.SelectedItem = text;
-            Leave(control);
+            AirwaybillTests.Leave(control);
         }
 
         static void Type(ConsignmentBooking page, string entry, string text)
         {
             var control = page.FindByName<RadEntry>(entry);
             control.Text = text;
-            Leave(control);
+            AirwaybillTests.Leave(control);
         }
 
         static void Press(ConsignmentBooking page, string button) => ((IButtonController)page.FindByName<ImageButton>(button)).SendClicked();
