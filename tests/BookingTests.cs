@@ -92,7 +92,7 @@ namespace ValvoLix.Tests
             string number = alert.Split(' ')[1];
             var record = (JObject)Records().First(r => (string)r["consignment_number"] == number);
             long id = (long)record["consignment_id"];
-            var stored = JObject.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetConsgRecDetails + id));
+            var stored = ScanTests.Stored(id);
             Assert.Equal("Ravi Kumar", (string)stored["consignee_name"]);
             Assert.Equal("SC101", (string)stored["carriernumber"]);
             Assert.Equal(3894m, (decimal)stored["total_amount"]);
@@ -135,7 +135,7 @@ namespace ValvoLix.Tests
                 while (HeadlessPlatform.Alerts.TryDequeue(out _)) { }
                 landing.ToolbarItems.First(t => t.Text == button).Command.Execute(null);
                 SpinWait.SpinUntil(() => !HeadlessPlatform.Alerts.IsEmpty, 10000);
-                var stored = JObject.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetConsgRecDetails + saved.code));
+                var stored = ScanTests.Stored(saved.code);
                 Assert.Equal(code, (string)stored["status_code"]);
             }
         }

@@ -24,7 +24,7 @@ namespace ValvoLix.Tests
         static ResponseResult SaveConsignment(string consignee) =>
             new ServiceHelper().SaveData(Constants.Srv_SaveConsg, new JObject { ["consignee_name"] = consignee, ["createby"] = 301 }.ToString());
 
-        static JObject Stored(int id) =>
+        internal static JObject Stored(long id) =>
             JObject.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetConsgRecDetails + id));
 
         /// <summary>Puts the number's barcode, drawn by the app's system helper, in front of the scanner.</summary>
