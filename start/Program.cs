@@ -14,17 +14,22 @@ namespace ValvoLix.Start
         /// <summary>Setting that names the web service's address, e.g. http://127.0.0.1:5080</summary>
         public const string ServiceSetting = "VALVOLIX_SERVICE_URL";
 
+        /// <summary>Starts the app on the platform's UI thread and returns once its start-up work has finished.</summary>
         public static App Start()
         {
             HeadlessPlatform.Init();
             DependencyService.Register<ISystemHelper, SystemHelper>();
-            var app = new App();
-            HeadlessPlatform.LoadApplication(app);
-            // After new App(): ServiceHelper reads Application.Current when first touched.
-            string service = (Environment.GetEnvironmentVariable(ServiceSetting) ?? "http://127.0.0.1:5080").TrimEnd('/');
-            ServiceHelper.WebServiceURL = service + "/Mobile.svc/";
-            ServiceHelper.WebServicePDFURL = service + "/PDFService.svc/";
-            app.SendStart();
+            App app = null;
+            HeadlessPlatform.Run(() =>
+            {
+                app = new App();
+                HeadlessPlatform.LoadApplication(app);
+                // After new App(): ServiceHelper reads Application.Current when first touched.
+                string service = (Environment.GetEnvironmentVariable(ServiceSetting) ?? "http://127.0.0.1:5080").TrimEnd('/');
+                ServiceHelper.WebServiceURL = service + "/Mobile.svc/";
+                ServiceHelper.WebServicePDFURL = service + "/PDFService.svc/";
+                app.SendStart();
+            });
             return app;
         }
 

@@ -1,13 +1,13 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Telerik.XamarinForms.Primitives;
 using ValvoLix.Helper;
 using ValvoLix.ViewModel;
 using ValvoLix.Views;
 using Xamarin.Forms;
+using Stubs.Platform;
 using Xunit;
 
 namespace ValvoLix.Tests
@@ -64,7 +64,7 @@ namespace ValvoLix.Tests
         }
 
         [Fact]
-        public void AwbOverTwoManifestsIsSavedWithChargesAndReopens()
+        public void AwbOverTwoManifestsIsSavedWithChargesAndReopens() => HeadlessPlatform.Run(() =>
         {
             string m1 = NewManifest(3, "50"), m2 = NewManifest(4, "70");
             string awbNo = "AWB" + DateTime.UtcNow.Ticks;
@@ -82,7 +82,7 @@ namespace ValvoLix.Tests
             Assert.Equal(new int?[] { 3, 4 }, vm.GridSource.Select(g => g.no_of_pieces));
 
             landing.ToolbarItems.First(t => t.Text == "Save").Command.Execute(null);
-            SpinWait.SpinUntil(() => vm.airwaybill_no == "", 10000);
+            HeadlessPlatform.DoEvents();
             var tabs = landing.FindByName<RadTabView>("tabView");
             Assert.Same(tabs.Items[0], tabs.SelectedItem);
             long id = (long)JArray.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetAllAirwayBillNoList))
@@ -108,10 +108,10 @@ namespace ValvoLix.Tests
             Assert.Equal("Airways", rvm.mode_of_transportdesc);
             Assert.Equal("9469.5", rvm.total_charge);
             Assert.Equal(new[] { m1, m2 }, rvm.GridSource.Select(g => g.manifest_number));
-        }
+        });
     
         [Fact]
-        public void TakenAwbNumberIsRefusedAndNotSaved()
+        public void TakenAwbNumberIsRefusedAndNotSaved() => HeadlessPlatform.Run(() =>
         {
             string awbNo = "TAKEN" + DateTime.UtcNow.Ticks;
             HistoryTests.Save(Constants.Srv_SaveAWB, new JObject { ["airwaybill_no"] = awbNo, ["shipper_name"] = "First owner" });
@@ -120,14 +120,14 @@ namespace ValvoLix.Tests
             Assert.Contains(Acr.UserDialogs.UserDialogs.Messages, m => m.Message == Constants.Msg_Airway_No + awbNo);
 
             vm.SaveCommand.Execute(null);
-            SpinWait.SpinUntil(() => Acr.UserDialogs.UserDialogs.Messages.Last().Message == Constants.Msg_Airway_No, 5000);
+            HeadlessPlatform.DoEvents();
             Assert.Equal(Constants.Msg_Airway_No, Acr.UserDialogs.UserDialogs.Messages.Last().Message);
             var stored = JArray.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetAWBLstRec)).Where(a => (string)a["airwaybill_no"] == awbNo);
             Assert.Equal("First owner", (string)stored.Single()["shipper_name"]);
-        }
+        });
 
         [Fact]
-        public void ConsoleBillTakesAgentTariffAndHidesOtherCharges()
+        public void ConsoleBillTakesAgentTariffAndHidesOtherCharges() => HeadlessPlatform.Run(() =>
         {
             var (_, page) = OpenNewAwb();
             var vm = Fill(page, "CON" + DateTime.UtcNow.Ticks, "Console", "10", "10");
@@ -136,10 +136,10 @@ namespace ValvoLix.Tests
             Assert.Equal("900", vm.airway_charge);
             Assert.Equal("425", vm.basic_amount);
             Assert.Equal("20121.50", vm.total_charge);
-        }
+        });
     
         [Fact]
-        public void ReceivingStaffGetAReadOnlyBillWithReceivedDate()
+        public void ReceivingStaffGetAReadOnlyBillWithReceivedDate() => HeadlessPlatform.Run(() =>
         {
             var landing = LoginTests.LogIn(LoginTests.FreshApp(), "receive1");
             var tabs = landing.FindByName<RadTabView>("tabView");
@@ -151,6 +151,6 @@ namespace ValvoLix.Tests
             Assert.Equal(0, Field<RowDefinition>(page, "Row26").Height.Value);
             Assert.Contains(landing.ToolbarItems, t => t.Text == "Logout");
             Assert.DoesNotContain(landing.ToolbarItems, t => t.Text == "Save");
-        }
+        });
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Stubs.Platform;
 using Telerik.XamarinForms.DataGrid;
@@ -48,15 +47,15 @@ namespace ValvoLix.Tests
         {
             while (HeadlessPlatform.Alerts.TryDequeue(out _)) { }
             landing.ToolbarItems.First(t => t.Text == "Save").Command.Execute(null);
-            string alert = null;
-            SpinWait.SpinUntil(() => HeadlessPlatform.Alerts.TryDequeue(out alert), 20000);
+            HeadlessPlatform.DoEvents();
+            HeadlessPlatform.Alerts.TryDequeue(out string alert);
             return alert;
         }
 
         static JArray Records() => JArray.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetConsgLstRec));
 
         [Fact]
-        public void BookingWithTwoDimensionRowsIsSavedWithItsChargesAndReopens()
+        public void BookingWithTwoDimensionRowsIsSavedWithItsChargesAndReopens() => HeadlessPlatform.Run(() =>
         {
             var page = OpenBooking(out var landing);
             Pick(page, "Consignors", "Acme Traders");
@@ -105,10 +104,10 @@ namespace ValvoLix.Tests
             Assert.Equal("New Delhi", reopened.destinationdesc);
             Assert.Equal(3894m, reopened.total_amount);
             Assert.Equal(new[] { 2, 3 }, reopened.GridSource.Select(r => r.NoofPieces));
-        }
+        });
 
         [Fact]
-        public void MissingFieldOrUnmatchedPiecesShowThePageMessageAndSaveNothing()
+        public void MissingFieldOrUnmatchedPiecesShowThePageMessageAndSaveNothing() => HeadlessPlatform.Run(() =>
         {
             var page = OpenBooking(out var landing);
             int before = Records().Count;
@@ -121,10 +120,10 @@ namespace ValvoLix.Tests
             ((ConsignmentBookingViewModel)page.BindingContext).GridSource[0].NoofPieces = 4;
             Assert.Equal("Error: " + Constants.Msg_AllMandatory, SaveAndWaitForAlert(landing));
             Assert.Equal(before, Records().Count);
-        }
+        });
 
         [Fact]
-        public void PickupAndCancelOfAnOpenedBookingChangeItsStoredStatus()
+        public void PickupAndCancelOfAnOpenedBookingChangeItsStoredStatus() => HeadlessPlatform.Run(() =>
         {
             var landing = LoginTests.LogIn(LoginTests.FreshApp(), "pickup1");
             foreach (var (button, code) in new[] { ("Pickup", "PU"), ("Cancel", "BC") })
@@ -134,10 +133,10 @@ namespace ValvoLix.Tests
                 landing.EditCommand.Execute(null);
                 while (HeadlessPlatform.Alerts.TryDequeue(out _)) { }
                 landing.ToolbarItems.First(t => t.Text == button).Command.Execute(null);
-                SpinWait.SpinUntil(() => !HeadlessPlatform.Alerts.IsEmpty, 10000);
+                HeadlessPlatform.DoEvents();
                 var stored = ScanTests.Stored(saved.code);
                 Assert.Equal(code, (string)stored["status_code"]);
             }
-        }
+        });
     }
 }

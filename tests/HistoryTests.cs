@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Telerik.XamarinForms.DataControls;
 using Telerik.XamarinForms.Primitives;
@@ -7,6 +6,7 @@ using ValvoLix.Helper;
 using ValvoLix.ViewModel;
 using ValvoLix.Views;
 using Xamarin.Forms;
+using Stubs.Platform;
 using Xunit;
 
 namespace ValvoLix.Tests
@@ -19,8 +19,12 @@ namespace ValvoLix.Tests
         internal static string Save(string endpoint, JObject record) =>
             new ServiceHelper().SaveData(endpoint, record.ToString()).responsetxt;
 
+        /// <summary>The history page builds its lists in code, so they are reached by field.</summary>
+        static T Field<T>(ConsignmentHistory history, string name) => (T)typeof(ConsignmentHistory)
+            .GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(history);
+
         [Fact]
-        public void HistoryListsSavedRecordsAndOpensTheSelectedOne()
+        public void HistoryListsSavedRecordsAndOpensTheSelectedOne() => HeadlessPlatform.Run(() =>
         {
             string first = Save(Constants.Srv_SaveConsg, new JObject { ["consignee_name"] = "History One", ["createby"] = 301 });
             string second = Save(Constants.Srv_SaveConsg, new JObject { ["consignee_name"] = "History Two", ["createby"] = 301 });
@@ -36,13 +40,25 @@ namespace ValvoLix.Tests
             Assert.Contains(manifest, vm.ManifestDetails.Select(m => m.manifest_number));
             Assert.Contains(awb, vm.AWBDetails.Select(a => a.airwaybill_no));
 
-            var list = history.FindByName<RadListView>("ConsignmentList") ?? (RadListView)history.GetType()
-                .GetField("ConsignmentList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(history);
-            list.SelectedItem = vm.ConsignmentData.First(c => c.consignment_number == second);
-            SpinWait.SpinUntil(() => tabs.Items[1].Content is ConsignmentBooking b && b.BindingContext is ConsignmentBookingViewModel bvm && bvm.consignment_number == second, 5000);
+            Field<RadListView>(history, "ConsignmentList").SelectedItem = vm.ConsignmentData.First(c => c.consignment_number == second);
+            HeadlessPlatform.DoEvents();
             var booking = (ConsignmentBookingViewModel)tabs.Items[1].Content.BindingContext;
             Assert.Equal(second, booking.consignment_number);
             Assert.Equal("History Two", booking.consignee_name);
-        }
+
+            landing.ToolbarItems.First(t => t.Text == "New").Command.Execute(null);
+            HeadlessPlatform.DoEvents();
+            booking = (ConsignmentBookingViewModel)tabs.Items[1].Content.BindingContext;
+            Assert.True(string.IsNullOrEmpty(booking.consignment_number));
+            Assert.True(string.IsNullOrEmpty(booking.consignee_name));
+
+            tabs.SelectedItem = tabs.Items[0];
+            history = (ConsignmentHistory)tabs.Items[0].Content;
+            Field<RadSlideView>(history, "slideView").SelectedIndex = 1;
+            Field<RadListView>(history, "ManifestList").SelectedItem = ((ConsignmentHistoryViewModel)history.BindingContext).ManifestDetails.First(m => m.manifest_number == manifest);
+            HeadlessPlatform.DoEvents();
+            Assert.Same(tabs.Items[2], tabs.SelectedItem);
+            Assert.Equal(manifest, ((ManifestViewModel)tabs.Items[2].Content.BindingContext).manifest_number);
+        });
     }
 }

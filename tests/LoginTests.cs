@@ -3,6 +3,7 @@ using Telerik.XamarinForms.Primitives;
 using ValvoLix.ViewModel;
 using ValvoLix.Views;
 using Xamarin.Forms;
+using Stubs.Platform;
 using Xunit;
 
 namespace ValvoLix.Tests
@@ -29,6 +30,7 @@ namespace ValvoLix.Tests
             vm.Uname = user;
             vm.Password = "secret";
             vm.SubmitCommand.Execute(null);
+            Stubs.Platform.HeadlessPlatform.DoEvents();
             return (LandingPage)((NavigationPage)login.Navigation.ModalStack.Last()).CurrentPage;
         }
 
@@ -36,13 +38,13 @@ namespace ValvoLix.Tests
             page.FindByName<RadTabView>("tabView").Items.Select(t => t.HeaderText).ToArray();
 
         [Fact]
-        public void StartOpensLoginWhenNoUserIsLoggedIn()
+        public void StartOpensLoginWhenNoUserIsLoggedIn() => HeadlessPlatform.Run(() =>
         {
             Assert.IsType<Login>(ValvoLix.Start.Host.OpenPage(fixture.App));
-        }
+        });
 
         [Fact]
-        public void EachUserTypeLandsOnItsOwnTabsAndLogsOut()
+        public void EachUserTypeLandsOnItsOwnTabsAndLogsOut() => HeadlessPlatform.Run(() =>
         {
             var customer = LogIn(FreshApp(), "customer1");
             Assert.Equal(new[] { "Consignment History", "Consignment Booking" }, Tabs(customer));
@@ -53,13 +55,13 @@ namespace ValvoLix.Tests
 
             var nav = (NavigationPage)connecting.Parent;
             connecting.LogoutCommand.Execute(null);
-            System.Threading.SpinWait.SpinUntil(() => nav.CurrentPage is Login, 5000);
+            HeadlessPlatform.DoEvents();
             Assert.IsType<Login>(nav.CurrentPage);
             Assert.Equal("false", Application.Current.Properties["IsAppUserLoggedIn"]);
-        }
+        });
 
         [Fact]
-        public void WrongUserAndEmptyFieldGetTheirPrompts()
+        public void WrongUserAndEmptyFieldGetTheirPrompts() => HeadlessPlatform.Run(() =>
         {
             var app = FreshApp();
             var login = (Login)((NavigationPage)app.MainPage).CurrentPage;
@@ -75,6 +77,6 @@ namespace ValvoLix.Tests
             vm.SubmitCommand.Execute(null);
             Assert.Equal("login", prompt);
             Assert.Empty(login.Navigation.ModalStack);
-        }
+        });
     }
 }

@@ -1,11 +1,11 @@
 using System.Linq;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Telerik.XamarinForms.Primitives;
 using ValvoLix.Helper;
 using ValvoLix.ViewModel;
 using ValvoLix.Views;
 using Xamarin.Forms;
+using Stubs.Platform;
 using Xunit;
 using Alerts = Stubs.Platform.HeadlessPlatform;
 
@@ -25,7 +25,7 @@ namespace ValvoLix.Tests
 
         static string Alert(int before)
         {
-            SpinWait.SpinUntil(() => Alerts.Alerts.Count > before, 10000);
+            HeadlessPlatform.DoEvents();
             return Alerts.Alerts.ElementAtOrDefault(before);
         }
 
@@ -40,7 +40,7 @@ namespace ValvoLix.Tests
         }
 
         [Fact]
-        public void ManifestOverTwoConsignmentsIsSavedAndReopened()
+        public void ManifestOverTwoConsignmentsIsSavedAndReopened() => HeadlessPlatform.Run(() =>
         {
             string first = Consignment("Manifest One", 3, "1.5");
             string second = Consignment("Manifest Two", 2, "2.25");
@@ -81,10 +81,10 @@ namespace ValvoLix.Tests
             Assert.Equal("Success: " + Constants.Msg_Saved_Success, Alert(before));
             stored = JObject.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetManifestRecDetails + stored["manifest_id"]));
             Assert.Equal(new[] { "New Delhi", "Mumbai", "Road" }, new[] { "origindesc", "destinationdesc", "mode_of_transportdesc" }.Select(k => (string)stored[k]));
-        }
+        });
 
         [Fact]
-        public void SavingWithoutConsignmentShowsTheLinkMessage()
+        public void SavingWithoutConsignmentShowsTheLinkMessage() => HeadlessPlatform.Run(() =>
         {
             var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
             var vm = NewManifest(landing, landing.FindByName<RadTabView>("tabView"));
@@ -93,10 +93,10 @@ namespace ValvoLix.Tests
             int before = Alerts.Alerts.Count;
             vm.SaveCommand.Execute(null);
             Assert.Equal(Constants.Msg_Heading_Error + ": " + Constants.Msg_ConsMandatory, Alert(before));
-        }
+        });
 
         [Fact]
-        public void OffloadOfAConsignmentIsStored()
+        public void OffloadOfAConsignmentIsStored() => HeadlessPlatform.Run(() =>
         {
             string no = Consignment("Offload One", 1, "4");
             var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
@@ -121,10 +121,10 @@ namespace ValvoLix.Tests
                 .Single(c => (string)c["consignment_number"] == no);
             Assert.Equal("damaged", (string)stored["offload_remarks"]);
             Assert.Equal("OFF", (string)stored["status_code"]);
-        }
+        });
 
         [Fact]
-        public void OffloadWithoutNumbersOrRemarksShowsTheMandatoryMessage()
+        public void OffloadWithoutNumbersOrRemarksShowsTheMandatoryMessage() => HeadlessPlatform.Run(() =>
         {
             var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
             var tabs = landing.FindByName<RadTabView>("tabView");
@@ -133,10 +133,10 @@ namespace ValvoLix.Tests
             int before = Alerts.Alerts.Count;
             offload.SaveCommand.Execute(null);
             Assert.Equal(Constants.Msg_Heading_Error + ": " + Constants.Msg_AllMandatory, Alert(before));
-        }
+        });
 
         [Fact]
-        public void RemovingALinkedConsignmentTakesItOffTheTotals()
+        public void RemovingALinkedConsignmentTakesItOffTheTotals() => HeadlessPlatform.Run(() =>
         {
             string first = Consignment("Remove One", 4, "2.5");
             string second = Consignment("Remove Two", 1, "1");
@@ -155,6 +155,6 @@ namespace ValvoLix.Tests
             Assert.Equal("1", vm.no_of_pieces);
             Assert.Equal("1.0", vm.weight);
             Assert.Contains(first, vm.ConsignmentList);
-        }
+        });
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using SignaturePad.Forms;
 using Stubs.Platform;
@@ -46,7 +45,11 @@ namespace ValvoLix.Tests
             return (ScanAndUpdateStatus)tab.Content;
         }
 
-        static bool AlertShown(string alert) => SpinWait.SpinUntil(() => HeadlessPlatform.Alerts.Contains(alert), 10000);
+        static bool AlertShown(string alert)
+        {
+            HeadlessPlatform.DoEvents();
+            return HeadlessPlatform.Alerts.Contains(alert);
+        }
 
         static void SignAndPress(ScanAndUpdateStatus scan, string remarks, string button)
         {
@@ -54,12 +57,12 @@ namespace ValvoLix.Tests
             scan.FindByName<Button>("BtnSignature").SendClicked();
             scan.FindByName<SignaturePadView>("SignatureView").AddStroke(new Point(5, 5), new Point(60, 30), new Point(90, 10));
             scan.FindByName<Button>("btnProceed").SendClicked();
-            SpinWait.SpinUntil(() => scan.FindByName<Button>(button).IsVisible, 5000);
+            HeadlessPlatform.DoEvents();
             scan.FindByName<Button>(button).SendClicked();
         }
 
         [Fact]
-        public void DeliverPersonScansTwoConsignmentsAndTheirSignedStatusesAreStored()
+        public void DeliverPersonScansTwoConsignmentsAndTheirSignedStatusesAreStored() => HeadlessPlatform.Run(() =>
         {
             var first = SaveConsignment("Scan One");
             var second = SaveConsignment("Scan Two");
@@ -67,16 +70,16 @@ namespace ValvoLix.Tests
 
             ShowBarcode(first.responsetxt);
             var scan = OpenScan("deliver1", out var landing);
-            SpinWait.SpinUntil(() => scan.FindByName<Label>("ScannedCode").Text == first.responsetxt, 5000);
+            HeadlessPlatform.DoEvents();
             Assert.Equal(Constants.Msg_BarcodeSuccess, scan.FindByName<Label>("Message").Text);
             SignAndPress(scan, "left at door", "BtnDeliveredStatus");
             Assert.True(AlertShown("Success: " + Constants.Msg_StatusUpdated));
-            SpinWait.SpinUntil(() => string.IsNullOrEmpty(scan.FindByName<Label>("ScannedCode").Text), 5000);
+            HeadlessPlatform.DoEvents();
 
             while (HeadlessPlatform.Alerts.TryDequeue(out _)) { }
             ShowBarcode(second.responsetxt);
             landing.ToolbarItems.First(t => t.Text == "Scan").Command.Execute(null);
-            SpinWait.SpinUntil(() => scan.FindByName<Label>("ScannedCode").Text == second.responsetxt, 5000);
+            HeadlessPlatform.DoEvents();
             SignAndPress(scan, "nobody home", "BtnReturnedStatus");
             Assert.True(AlertShown("Success: " + Constants.Msg_StatusUpdated));
 
@@ -85,10 +88,10 @@ namespace ValvoLix.Tests
             Assert.Equal("left at door", (string)delivered["history"].Last["remarks"]);
             Assert.True((bool)delivered["has_signature"]);
             Assert.Equal("RTD", (string)Stored(second.code)["status_code"]);
-        }
+        });
 
         [Fact]
-        public void ConnectingPersonScanOfAnAirwayBillDepartsItsConsignment()
+        public void ConnectingPersonScanOfAnAirwayBillDepartsItsConsignment() => HeadlessPlatform.Run(() =>
         {
             var consignment = SaveConsignment("Scan Departs");
             var service = new ServiceHelper();
@@ -101,36 +104,36 @@ namespace ValvoLix.Tests
 
             ShowBarcode(awbNo);
             var scan = OpenScan("connect1", out _);
-            SpinWait.SpinUntil(() => scan.FindByName<Button>("BtnStatus").IsVisible, 5000);
+            HeadlessPlatform.DoEvents();
             scan.FindByName<RadEntry>("Remarks").Text = "on flight";
             scan.FindByName<Button>("BtnStatus").SendClicked();
 
             Assert.True(AlertShown("Success: " + Constants.Msg_StatusUpdated));
             Assert.Equal("DP", (string)Stored(consignment.code)["status_code"]);
-        }
+        });
 
         [Fact]
-        public void UnknownNumberIsRefusedWithThePageMessage()
+        public void UnknownNumberIsRefusedWithThePageMessage() => HeadlessPlatform.Run(() =>
         {
             ShowBarcode("CN999999");
             var scan = OpenScan("deliver1", out _);
-            SpinWait.SpinUntil(() => scan.FindByName<Label>("ScannedCode").Text == "CN999999", 5000);
+            HeadlessPlatform.DoEvents();
             Assert.Equal(Constants.Msg_BarcodeConsignmentFailed, scan.FindByName<Label>("Message").Text);
             Assert.False(scan.FindByName<Button>("BtnSignature").IsVisible);
-        }
+        });
 
         [Fact]
-        public void CancelledScanLeavesThePageAsItWas()
+        public void CancelledScanLeavesThePageAsItWas() => HeadlessPlatform.Run(() =>
         {
             Environment.SetEnvironmentVariable(ZXing.Mobile.MobileBarcodeScanner.ImageEnvironmentVariable, null);
             var scan = OpenScan("receive1", out _);
             Assert.Equal("Scan Barcode", scan.FindByName<Label>("Message").Text);
             Assert.True(string.IsNullOrEmpty(scan.FindByName<Label>("ScannedCode").Text));
             Assert.False(scan.FindByName<Button>("BtnStatus").IsVisible);
-        }
+        });
 
         [Fact]
-        public void GeneratePdfWritesTheConsignmentPdfAndOpensIt()
+        public void GeneratePdfWritesTheConsignmentPdfAndOpensIt() => HeadlessPlatform.Run(() =>
         {
             var consignment = SaveConsignment("Scan Pdf");
             var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
@@ -144,7 +147,7 @@ namespace ValvoLix.Tests
             try
             {
                 landing.ToolbarItems.First(t => t.Text == "Generate PDF").Command.Execute(null);
-                SpinWait.SpinUntil(() => output.ToString().Contains("PDF: " + file), 10000);
+                HeadlessPlatform.DoEvents();
             }
             finally { Console.SetOut(console); }
 
@@ -152,6 +155,6 @@ namespace ValvoLix.Tests
             string pdf = Encoding.Latin1.GetString(File.ReadAllBytes(file));
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains(consignment.responsetxt, pdf);
-        }
+        });
     }
 }

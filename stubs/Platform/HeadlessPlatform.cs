@@ -1,5 +1,6 @@
 // Stand-in for the phone platform that hosts Xamarin.Forms: platform services, system resources,
 // application properties and page alerts, so pages, bindings, DependencyService and Device calls run headless.
+// Like a phone, it has one UI thread: work posted to it runs there one at a time, in the order posted.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -7,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -24,11 +26,20 @@ namespace Stubs.Platform
         public static bool AlertAccepts = true;
 
         static bool initialized;
+        static readonly BlockingCollection<Action> posted = new BlockingCollection<Action>();
+        static readonly Thread uiThread = new Thread(() =>
+        {
+            SynchronizationContext.SetSynchronizationContext(new UiContext());
+            foreach (var action in posted.GetConsumingEnumerable()) action();
+        }) { IsBackground = true, Name = "UI" };
+        /// <summary>Async void work started on the UI thread that has not finished yet.</summary>
+        static int underway;
 
         public static void Init()
         {
             if (initialized) return;
             initialized = true;
+            uiThread.Start();
             Device.PlatformServices = new PlatformServices();
             Device.Info = new Info();
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
@@ -52,6 +63,52 @@ namespace Stubs.Platform
             app.DescendantAdded += (sender, e) => Enable(e.Element);
             app.ModalPushing += (sender, e) => Enable(e.Modal);
             Enable(app.MainPage);
+        }
+
+        /// <summary>
+        /// Runs the work on the UI thread, then lets the work it posted finish, as a user's action
+        /// on the phone would; returns when the UI thread is idle again.
+        /// </summary>
+        public static void Run(Action work)
+        {
+            if (Thread.CurrentThread == uiThread)
+            {
+                work();
+                DoEvents();
+                return;
+            }
+            ExceptionDispatchInfo error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                posted.Add(() =>
+                {
+                    try { work(); DoEvents(); }
+                    catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
+            error?.Throw();
+        }
+
+        /// <summary>On the UI thread: runs the posted work, and what that posts in turn, until none is left or under way.</summary>
+        public static void DoEvents()
+        {
+            var until = DateTime.UtcNow.AddSeconds(20);
+            while (true)
+            {
+                if (posted.TryTake(out var next, Volatile.Read(ref underway) > 0 ? 50 : 0)) next();
+                else if (Volatile.Read(ref underway) == 0 || DateTime.UtcNow > until) return;
+            }
+        }
+
+        /// <summary>The UI thread's context: awaits come back to it through the posted work.</summary>
+        class UiContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => posted.Add(() => d(state));
+            public override void OperationStarted() => Interlocked.Increment(ref underway);
+            public override void OperationCompleted() => Interlocked.Decrement(ref underway);
+            public override SynchronizationContext CreateCopy() => this;
         }
 
         static readonly PropertyInfo platformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
@@ -97,10 +154,10 @@ namespace Stubs.Platform
 
         class PlatformServices : IPlatformServices
         {
-            public bool IsInvokeRequired => false;
+            public bool IsInvokeRequired => Thread.CurrentThread != uiThread;
             public OSAppTheme RequestedTheme => OSAppTheme.Light;
             public string RuntimePlatform => Device.Android;
-            public void BeginInvokeOnMainThread(Action action) => action();
+            public void BeginInvokeOnMainThread(Action action) => posted.Add(action);
             public Ticker CreateTicker() => new HeadlessTicker();
             public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
             public string GetHash(string input) => GetMD5Hash(input);
