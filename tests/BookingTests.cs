@@ -57,6 +57,7 @@ namespace ValvoLix.Tests
         [Fact]
         public void BookingWithTwoDimensionRowsIsSavedWithItsChargesAndReopens() => HeadlessPlatform.Run(() =>
         {
+            HistoryTests.Save(Constants.Srv_SaveConsg, new JObject { ["consignee_name"] = "Earlier booking" });
             var page = OpenBooking(out var landing);
             Pick(page, "Consignors", "Acme Traders");
             Pick(page, "Origin", "Bengaluru");
@@ -87,8 +88,8 @@ namespace ValvoLix.Tests
             Assert.Equal(3894m, vm.total_amount);
 
             string alert = SaveAndWaitForAlert(landing);
-            Assert.StartsWith("Success: CN", alert);
             string number = alert.Split(' ')[1];
+            Assert.Equal("Success: " + number + " " + Constants.Msg_Saved_Success, alert);
             var record = (JObject)Records().First(r => (string)r["consignment_number"] == number);
             long id = (long)record["consignment_id"];
             var stored = ScanTests.Stored(id);

@@ -148,7 +148,8 @@ namespace ValvoLix.Helper
             return result;
         }
         /// <summary>
-        /// Same request and result mapping as SetSignatureWebService, used for general saves.
+        /// Same request as SetSignatureWebService, used for general saves. The code is the saved
+        /// record's id, or -1 on failure; msg is set from it.
         /// </summary>
         public ResponseResult SaveData(string UrlContent, string jsoncontent)
         {
@@ -176,7 +177,7 @@ namespace ValvoLix.Helper
                     }
                 }
                 result = JsonConvert.DeserializeObject<ResponseResult>(resultJson);
-                result.msg = result.code == 1 ? Constants.Msg_Saved_Success : Constants.Msg_Common_Error;
+                result.msg = result.code != -1 ? Constants.Msg_Saved_Success : Constants.Msg_Common_Error;
             }
             catch (Exception ex)
             {
@@ -199,11 +200,12 @@ namespace ValvoLix.Helper
                 request.Method = "POST";
                 request.ContentType = "application/json";
                 request.ContentLength = jsonbyte.Length;
-                // Only the request body is written; no response is read.
+                // The request body is written, then the response is read and closed, which sends it.
                 using (var stream = request.GetRequestStream())
                 {
                     stream.Write(jsonbyte, 0, jsonbyte.Length);
                 }
+                request.GetResponse().Close();
             }
             catch (Exception Exc)
             {
