@@ -37,6 +37,7 @@ namespace ValvoLix.Tests
         static void Type(ConsignmentBooking page, string entry, string text)
         {
             var control = page.FindByName<RadEntry>(entry);
+            Assert.True(control.IsVisible, entry);
             control.Text = text;
             AirwaybillTests.Leave(control);
         }
@@ -77,15 +78,16 @@ namespace ValvoLix.Tests
             Press(page, "AddVol");
             Press(page, "AddVol");
             var rows = (ObservableCollection<VolumetricGridSelection>)page.FindByName<RadDataGrid>("grdData").ItemsSource;
-            (rows[0].Length, rows[0].Width, rows[0].Height, rows[0].NoofPieces) = (50, 40, 30, 2);
-            (rows[1].Length, rows[1].Width, rows[1].Height, rows[1].NoofPieces) = (60, 50, 40, 3);
+            (rows[0].PackageType, rows[0].Length, rows[0].Width, rows[0].Height, rows[0].NoofPieces) = ("Carton", 50, 40, 30, 2);
+            (rows[1].PackageType, rows[1].Length, rows[1].Width, rows[1].Height, rows[1].NoofPieces) = ("Bag", 60, 50, 40, 3);
             Press(page, "UpdateVol");
 
             var vm = (ConsignmentBookingViewModel)page.BindingContext;
             Assert.Equal("9876543210", vm.consignor_contact_no);
-            Assert.Equal("60", vm.total_weight);
+            Assert.Equal("80", vm.chargable_weight);
+            Assert.Equal("80", vm.total_weight);
             Assert.Equal(55m, vm.basic_rate);
-            Assert.Equal(3894m, vm.total_amount);
+            Assert.Equal(5192m, vm.total_amount);
 
             string alert = SaveAndWaitForAlert(landing);
             string number = alert.Split(' ')[1];
@@ -95,16 +97,18 @@ namespace ValvoLix.Tests
             var stored = ScanTests.Stored(id);
             Assert.Equal("Ravi Kumar", (string)stored["consignee_name"]);
             Assert.Equal("SC101", (string)stored["carriernumber"]);
-            Assert.Equal(3894m, (decimal)stored["total_amount"]);
+            Assert.Equal(5192m, (decimal)stored["total_amount"]);
             Assert.Equal(2, JArray.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetConsignmentRecChildDetails + id)).Count);
 
             ConsignmentBookingViewModel.SelectedConsign_Id = id;
-            var reopened = new ConsignmentBookingViewModel();
+            landing.EditCommand.Execute(null);
+            HeadlessPlatform.DoEvents();
+            var reopened = (ConsignmentBookingViewModel)landing.FindByName<RadTabView>("tabView").Items[1].Content.BindingContext;
             Assert.Equal(number, reopened.consignment_number);
             Assert.Equal("Ravi Kumar", reopened.consignee_name);
             Assert.Equal("New Delhi", reopened.destinationdesc);
-            Assert.Equal(3894m, reopened.total_amount);
-            Assert.Equal(new[] { 2, 3 }, reopened.GridSource.Select(r => r.NoofPieces));
+            Assert.Equal(("80", "80", 4400m, 5192m), (reopened.chargable_weight, reopened.total_weight, reopened.basic_amount, reopened.total_amount));
+            Assert.Equal(new[] { "Carton", "Bag" }, reopened.GridSource.Select(r => r.PackageType));
         });
 
         [Fact]

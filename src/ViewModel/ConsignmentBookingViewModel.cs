@@ -403,13 +403,14 @@ namespace ValvoLix.ViewModel
 
         /// <summary>
         /// Clearing chargable_weight also blanks total_weight through its setter, so a new piece
-        /// count means the weights must be entered again.
+        /// count means the weights must be entered again. The same count again, as a bound entry
+        /// sends back a loaded one, keeps them.
         /// </summary>
         public string no_of_pieces
         {
             get { return noofpieces; }
             set {
-                chargable_weight = "";
+                if (value != noofpieces) chargable_weight = "";
                 if (value != null)
                 {
                     noofpieces = value;
@@ -464,14 +465,15 @@ namespace ValvoLix.ViewModel
         /// <summary>
         /// A non-blank value must match a Text in ModeOfTransportItemSource; otherwise
         /// FirstOrDefault yields null and reading Value throws. A null value leaves the description
-        /// unchanged but still blanks chargable_weight.
+        /// unchanged but still blanks chargable_weight; the same description again, as a bound
+        /// picker sends back a loaded one, keeps it.
         /// </summary>
         public string mode_of_transportdesc
         {
             get { return modeoftransportdesc; }
             set
             {
-                chargable_weight = "";
+                if (value != modeoftransportdesc) chargable_weight = "";
                 if (value != null)
                 {
                     modeoftransportdesc = value;

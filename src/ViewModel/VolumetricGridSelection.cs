@@ -12,5 +12,6 @@ namespace ValvoLix.ViewModel
         public decimal Length { get; set; }
         public decimal Width { get; set; }
         public decimal Height { get; set; }
+        public string PackageType { get; set; }
     }
 }

@@ -651,8 +651,9 @@ namespace ValvoLix.Views
 
                 if (_SelectedVolumetric != null && consignmentBookingView.is_volumetric == "Yes")
                 {
-                    // Each row assigns Chrgweight.Text, so whatever the last row produces is what
-                    // stays on screen.
+                    // Each row's weight is added to the rows before it, and Chrgweight.Text shows
+                    // the sum.
+                    decimal charged = 0;
                     foreach (var item in _SelectedVolumetric)
                     {
                         // An empty transport description leaves Chrgweight untouched. A null
@@ -665,7 +666,7 @@ namespace ValvoLix.Views
                                 // times pieces, rounded to 2 places. For example 50 × 40 × 30 =
                                 // 60000, ÷ 6000 = 10, × 2 pieces = 20.00. The division is decimal,
                                 // so 2 places survive.
-                                Chrgweight.Text = (Math.Round(Convert.ToDecimal(((item.Length * item.Width * item.Height) / 6000) * (decimal)int.Parse(item.NoofPieces.ToString())), 2).ToString());
+                                Chrgweight.Text = (charged += Math.Round(Convert.ToDecimal(((item.Length * item.Width * item.Height) / 6000) * (decimal)int.Parse(item.NoofPieces.ToString())), 2)).ToString();
 
                             }
                             else
@@ -673,7 +674,7 @@ namespace ValvoLix.Views
                                 // Every mode other than airways uses the divisor 4500. For example
                                 // 60000 ÷ 4500 = 13.333…, × 2 pieces = 26.666…, which rounds to
                                 // 26.67.
-                                Chrgweight.Text = (Math.Round(Convert.ToDecimal(((item.Length * item.Width * item.Height) / 4500) * (decimal)int.Parse(item.NoofPieces.ToString())), 2).ToString());
+                                Chrgweight.Text = (charged += Math.Round(Convert.ToDecimal(((item.Length * item.Width * item.Height) / 4500) * (decimal)int.Parse(item.NoofPieces.ToString())), 2)).ToString();
                             }
                         }
 
