@@ -29,6 +29,10 @@ namespace ValvoLix.Tests
             return Alerts.Alerts.ElementAtOrDefault(before);
         }
 
+        /// <summary>The page's picker with the given ClassId, as the user sees it.</summary>
+        static Picker Picker(Element element, string classId) => element is Picker p && p.ClassId == classId ? p
+            : ((IElementController)element).LogicalChildren.Select(c => Picker(c, classId)).FirstOrDefault(c => c != null);
+
         static ManifestViewModel NewManifest(LandingPage landing, RadTabView tabs)
         {
             landing.CreateNewManifestCommand.Execute(null);
@@ -75,6 +79,7 @@ namespace ValvoLix.Tests
             Assert.Equal("5", reopened.no_of_pieces);
             Assert.Equal("3.75", reopened.weight);
             Assert.Equal("Road", reopened.mode_of_transportdesc);
+            Assert.Equal(new object[] { "New Delhi", "Mumbai", "Road" }, new[] { "Origin", "Destination", "Modeoftransport" }.Select(c => Picker(tabs.Items[2].Content, c).SelectedItem));
 
             before = Alerts.Alerts.Count;
             reopened.SaveCommand.Execute(null);
@@ -155,6 +160,31 @@ namespace ValvoLix.Tests
             Assert.Equal("1", vm.no_of_pieces);
             Assert.Equal("1.0", vm.weight);
             Assert.Contains(first, vm.ConsignmentList);
+
+            landing.ToolbarItems.First(t => t.Text == "Reset").Command.Execute(null);
+            (vm.origindesc, vm.destinationdesc, vm.mode_of_transportdesc, vm.consignment_no) = ("New Delhi", "Mumbai", "Road", first);
+            vm.AddConsignmentCommand.Execute(null);
+            Assert.Equal(new[] { first }, page.FindByName<Telerik.XamarinForms.DataGrid.RadDataGrid>("grdData").ItemsSource.Cast<ConsigGrid>().Select(r => r.ConsignmentNumber));
+        });
+    
+        [Fact]
+        public void OffloadByManifestSetsOffOnThatManifestsConsignmentsOnly() => HeadlessPlatform.Run(() =>
+        {
+            string[] numbers = { Consignment("Whole One", 1, "1"), Consignment("Whole Two", 1, "1"), Consignment("Other", 1, "1") };
+            var service = new ServiceHelper();
+            var manifests = new[] { service.SaveData(Constants.Srv_SaveManifest, "{}"), service.SaveData(Constants.Srv_SaveManifest, "{}") };
+            service.SaveData(Constants.Srv_SaveManifestChild, new JArray(numbers.Select((no, i) => new JObject { ["ManifestNumberId"] = manifests[i / 2].code, ["ConsignmentNumber"] = no })).ToString());
+            var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
+            var tabs = landing.FindByName<RadTabView>("tabView");
+            tabs.SelectedItem = tabs.Items[4];
+            var offload = (OffLoadViewModel)((OffLoad)tabs.Items[4].Content).BindingContext;
+            offload.manifest_number = manifests[0].responsetxt;
+            offload.remarks = "short shipped";
+            int before = Alerts.Alerts.Count;
+            offload.SaveCommand.Execute(null);
+            Assert.Equal("Success: " + Constants.Msg_Saved_Success, Alert(before));
+            var status = JArray.Parse(service.GetWebServiceJsonResponse("GetConsignmentRecords")).ToDictionary(c => (string)c["consignment_number"], c => (string)c["status_code"]);
+            Assert.Equal(new[] { "OFF", "OFF", "BI" }, numbers.Select(no => status[no]));
         });
     }
 }

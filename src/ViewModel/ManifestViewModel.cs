@@ -153,9 +153,6 @@ namespace ValvoLix.ViewModel
             get { return origin_desc; }
             set
             {
-                // A picker reloading its items sends null; raising a change for it would make the
-                // picker take its first item.
-                if (value == null) return;
                 // Null is ignored, but a blank value is stored. Only a non-blank value triggers
                 // the lookup, so a blank leaves origin unchanged.
                 if (value != null)
@@ -190,7 +187,6 @@ namespace ValvoLix.ViewModel
             get { return destination_desc; }
             set
             {
-                if (value == null) return;
                 if (value != null)
                 { destination_desc = value; }
                 if (value != null && value.Trim() != "")

@@ -296,12 +296,20 @@ class Svc
     IResult SaveOffload(JObject o)
     {
         if (o == null) return RR(-1);
-        var c = ByNo(cons, "consignment_number", (string)o["consignment_no"]);
+        // The named consignment; without one, the named manifest's consignments; with only a bill, those of its manifests.
+        var manifest = ByNo(mans, "manifest_number", (string)o["manifest_number"]);
+        var awb = ByNo(awbs, "airwaybill_no", (string)o["airwaybill_no"]);
+        var offloaded = !string.IsNullOrWhiteSpace((string)o["consignment_no"]) ? cons.Where(c => Eq(c["consignment_number"], (string)o["consignment_no"])).Take(1).ToList()
+            : manifest != null ? cons.Where(c => (long?)c["manifest_id"] == (long?)manifest["manifest_id"]).ToList()
+            : awb != null ? AwbConsignments(awb).ToList() : new List<JObject>();
         o["offloaded_at"] = Now(); offloads.Add(o);
-        if (c == null) return RR(0, "consignment not found");
-        SetStatus(c, "OFF", (string)o["updateby"] ?? "", (string)o["remarks"] ?? "");
-        c["offloaded"] = true; c["offload_manifest_number"] = o["manifest_number"]; c["offload_airwaybill_no"] = o["airwaybill_no"]; c["offload_remarks"] = o["remarks"];
-        return RR(1, (string)c["consignment_number"]);
+        if (offloaded.Count == 0) return RR(0, "consignment not found");
+        foreach (var c in offloaded)
+        {
+            SetStatus(c, "OFF", (string)o["updateby"] ?? "", (string)o["remarks"] ?? "");
+            c["offloaded"] = true; c["offload_manifest_number"] = manifest?["manifest_number"] ?? c["manifest_number"]; c["offload_airwaybill_no"] = awb?["airwaybill_no"] ?? o["airwaybill_no"]; c["offload_remarks"] = o["remarks"];
+        }
+        return RR(1, string.Join(",", offloaded.Select(c => (string)c["consignment_number"])));
     }
 
     IResult Message(Q q, string kind)
