@@ -170,9 +170,7 @@ namespace ValvoLix.ViewModel
         public string manifest_number { get; set; }
         public DateTime? pickup_datetime { get; set; }
         public string origindesc { get; set; }
-        public string destinationdesc { get; set; }
         public string no_of_pieces { get; set; }
-        public string weight { get; set; }
         public string status { get; set; }
     }
 }

@@ -12,7 +12,6 @@ namespace Plugin.Permissions.Abstractions
     {
         Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission);
         Task<Dictionary<Permission, PermissionStatus>> RequestPermissionsAsync(params Permission[] permissions);
-        Task<bool> ShouldShowRequestPermissionRationaleAsync(Permission permission);
     }
 }
 
@@ -23,7 +22,6 @@ namespace Plugin.Permissions
         public static IPermissions Current { get; set; } = new HeadlessPermissions();
         /// <summary>Test hook: the status every check and request answers (default Granted).</summary>
         public static PermissionStatus Status { get; set; } = PermissionStatus.Granted;
-        public static bool IsSupported => true;
     }
 
     public class HeadlessPermissions : IPermissions
@@ -35,6 +33,5 @@ namespace Plugin.Permissions
             foreach (var p in permissions) d[p] = CrossPermissions.Status;
             return Task.FromResult(d);
         }
-        public Task<bool> ShouldShowRequestPermissionRationaleAsync(Permission permission) => Task.FromResult(false);
     }
 }

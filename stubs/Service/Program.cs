@@ -53,7 +53,6 @@ class Svc
             ["GetCarrierDetailsDirect"] = (q, b) => J(new JArray(Ref("directTariffs").Where(t => Eq(t["carrierno"], q.S("carrierno"))))),
             ["GetCarrierDetailsConsole"] = (q, b) => J(new JArray(Ref("consoleTariffs").Where(t => Eq(t["carrierno"], q.S("carrierno")) && (q.S("AgentName") == "" || Eq(t["agent_id"], q.S("AgentName")) || Eq(t["Agent_name"], q.S("AgentName")))))),
             ["GetBasicRateForConsole"] = (q, b) => J(new JValue(ConsoleRate(q))),
-            ["GetBasicRateForDirect"] = (q, b) => J(new JValue(Ref("directTariffs").FirstOrDefault(t => Eq(t["carrierno"], q.S("carrierno")) && Route(t, "Origin", "Destination", q))?["n"]?.ToString() ?? "")),
             ["GetConsignorContactNo"] = (q, b) => J(new JValue(Consignor(q.S("consignorid"))?["contact"]?.ToString() ?? "")),
             // consignments
             ["SaveConsignment"] = (q, b) => SaveHeader(b, cons, "consignment_id", "consignment_number", () => "CN" + (++seqC).ToString("D6"), () => seqC),
@@ -68,7 +67,6 @@ class Svc
             ["GetAllConsignmentNoList"] = (q, b) => J(new JArray(cons.Select(c => Item(c["consignment_number"], c["manifest_number"])))),
             ["UpateConsignementSignature"] = (q, b) => ByNo(cons, "consignment_number", (string)b?["consignment_number"]) is JObject c ? Do(() => c["SignatureStream"] = b["SignatureStream"]) : RR(0),
             ["SendDeliveryStatusSMS"] = (q, b) => Message(q, "SMS"),
-            ["SendDeliveryStatusMail"] = (q, b) => Message(q, "Mail"),
             ["GetPickupRecords"] = (q, b) => J(new JArray(cons.Where(c => Code(c) == "BI").Select(Cons))),
             ["GetDeliveryRecords"] = (q, b) => J(new JArray(cons.Where(c => Code(c) == "RDH").Select(Cons))),
             ["GetReceivingRecords"] = (q, b) => J(new JArray(awbs.Where(a => Code(a) == "DP").Select(a => { var o = Awb(a); o["consignments"] = new JArray(AwbConsignments(a).Where(c => Code(c) == "DP").Select(Cons)); return o; }))),

@@ -12,7 +12,7 @@ namespace SignaturePad.Forms
     public enum SignatureImageFormat { Png, Jpeg }
 
     /// <summary>
-    /// Headless signature pad. There is no touch here: draw with <see cref="AddStroke"/> (or BeginStroke/AddPoint),
+    /// Headless signature pad. There is no touch here: draw with <see cref="AddStroke"/>,
     /// read with GetImageStreamAsync (null while blank), wipe with Clear.
     /// </summary>
     public class SignaturePadView : ContentView
@@ -33,30 +33,14 @@ namespace SignaturePad.Forms
         public Color PromptTextColor { get => (Color)GetValue(PromptTextColorProperty); set => SetValue(PromptTextColorProperty, value); }
         public Color SignatureLineColor { get => (Color)GetValue(SignatureLineColorProperty); set => SetValue(SignatureLineColorProperty, value); }
 
-        public event EventHandler StrokeCompleted;
-        public event EventHandler Cleared;
-
         public bool IsBlank => !strokes.Any(s => s.Count > 0);
         /// <summary>All drawn points, stroke after stroke.</summary>
         public IEnumerable<Point> Points => strokes.SelectMany(s => s);
-        public IReadOnlyList<IReadOnlyList<Point>> Strokes => strokes.Select(s => (IReadOnlyList<Point>)s.ToList()).ToList();
 
         /// <summary>Test hook: draws one stroke through the given points (pad coordinates, 0,0 top left).</summary>
-        public void AddStroke(IEnumerable<Point> points)
-        {
-            strokes.Add(points.ToList());
-            StrokeCompleted?.Invoke(this, EventArgs.Empty);
-        }
+        public void AddStroke(params Point[] points) => strokes.Add(points.ToList());
 
-        public void AddStroke(params Point[] points) => AddStroke((IEnumerable<Point>)points);
-        public void BeginStroke() => strokes.Add(new List<Point>());
-        public void AddPoint(Point p) { if (strokes.Count == 0) BeginStroke(); strokes[strokes.Count - 1].Add(p); }
-
-        public void Clear()
-        {
-            strokes.Clear();
-            Cleared?.Invoke(this, EventArgs.Empty);
-        }
+        public void Clear() => strokes.Clear();
 
         /// <summary>
         /// PNG of the signature (the stroke color on the view's background color, or transparent),

@@ -28,13 +28,6 @@ namespace Telerik.XamarinForms.DataControls.ListView
         public Color BorderColor { get; set; } = Color.Default;
     }
 
-    public class ItemTapEventArgs : EventArgs
-    {
-        public ItemTapEventArgs(object item) { Item = item; }
-        /// <summary>The data item that was tapped.</summary>
-        public object Item { get; }
-    }
-
     /// <summary>The same list under the ListView namespace, as the app's XAML names it.</summary>
     public class RadListView : Telerik.XamarinForms.DataControls.RadListView { }
 }
@@ -46,7 +39,7 @@ namespace Telerik.XamarinForms.DataControls
     /// <summary>
     /// Headless list: one view per item (made from ItemTemplate) in a StackLayout. SelectedItem is mirrored in
     /// SelectedItems (single selection); SelectionChanged is that collection's CollectionChanged, sent with the list as sender.
-    /// Hooks: <see cref="Tap(object)"/> / <see cref="TapAt(int)"/> raise ItemTapped and select the item.
+    /// A user taps a row by setting SelectedItem.
     /// </summary>
     public class RadListView : ContentView
     {
@@ -57,7 +50,6 @@ namespace Telerik.XamarinForms.DataControls
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(RadListView), null, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((RadListView)b).OnSelectedItemChanged(o, n));
         public static readonly BindableProperty SelectedItemStyleProperty = BindableProperty.Create(nameof(SelectedItemStyle), typeof(ListViewItemStyle), typeof(RadListView), null);
-        public static readonly BindableProperty ItemSizeProperty = BindableProperty.Create(nameof(ItemSize), typeof(double), typeof(RadListView), -1d);
         public static readonly BindableProperty IsItemSwipeEnabledProperty = BindableProperty.Create(nameof(IsItemSwipeEnabled), typeof(bool), typeof(RadListView), false);
 
         readonly StackLayout panel = new StackLayout { Spacing = 0 };
@@ -74,10 +66,8 @@ namespace Telerik.XamarinForms.DataControls
         /// <summary>The selected items (at most one: it follows SelectedItem).</summary>
         public ObservableCollection<object> SelectedItems { get; } = new ObservableCollection<object>();
         public ListViewItemStyle SelectedItemStyle { get => (ListViewItemStyle)GetValue(SelectedItemStyleProperty); set => SetValue(SelectedItemStyleProperty, value); }
-        public double ItemSize { get => (double)GetValue(ItemSizeProperty); set => SetValue(ItemSizeProperty, value); }
         public bool IsItemSwipeEnabled { get => (bool)GetValue(IsItemSwipeEnabledProperty); set => SetValue(IsItemSwipeEnabledProperty, value); }
 
-        public event EventHandler<ItemTapEventArgs> ItemTapped;
         /// <summary>SelectedItems' CollectionChanged: Remove (OldItems) for the old item, then Add (NewItems) for the new one.</summary>
         public event EventHandler<NotifyCollectionChangedEventArgs> SelectionChanged;
         /// <summary>Raised when the list is (re)built with no items; a handler may set EmptyView.</summary>
@@ -85,18 +75,6 @@ namespace Telerik.XamarinForms.DataControls
 
         /// <summary>The current items, in order.</summary>
         public IReadOnlyList<object> Items => ItemsHelper.ToList(ItemsSource);
-        /// <summary>The views made for the items (or the empty view), as laid out.</summary>
-        public IReadOnlyList<View> ItemViews => new List<View>(panel.Children);
-
-        /// <summary>Test hook: taps an item as a user would, raising ItemTapped and then selecting it.</summary>
-        public void Tap(object item)
-        {
-            ItemTapped?.Invoke(this, new ItemTapEventArgs(item));
-            SelectedItem = item;
-        }
-
-        /// <summary>Test hook: taps the item at the given index of ItemsSource.</summary>
-        public void TapAt(int index) => Tap(Items[index]);
 
         void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
         {
@@ -120,9 +98,7 @@ namespace Telerik.XamarinForms.DataControls
             var items = Items;
             foreach (var item in items)
             {
-                var view = ItemsHelper.Realize(item, ItemTemplate, this);
-                if (ItemSize > 0) view.HeightRequest = ItemSize;
-                panel.Children.Add(view);
+                panel.Children.Add(ItemsHelper.Realize(item, ItemTemplate, this));
             }
             if (items.Count == 0 && EmptyViewRequested != null)
             {

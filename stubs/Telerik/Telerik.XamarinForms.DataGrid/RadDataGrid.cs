@@ -1,9 +1,6 @@
 // Stand-in for Telerik.XamarinForms.DataGrid: RadDataGrid, its text column and style types.
 using System.Collections;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Reflection;
-using Telerik.XamarinForms.Common;
 using Xamarin.Forms;
 
 namespace Telerik.XamarinForms.DataGrid
@@ -52,14 +49,6 @@ namespace Telerik.XamarinForms.DataGrid
         public bool IsVisible { get => (bool)GetValue(IsVisibleProperty); set => SetValue(IsVisibleProperty, value); }
         public DataGridColumnHeaderStyle HeaderStyle { get; set; }
         public DataGridTextCellStyle CellContentStyle { get; set; }
-
-        /// <summary>Text of this column's cell for the given item ("" when the property is missing or null).</summary>
-        public string GetCellText(object item)
-        {
-            if (item == null || string.IsNullOrEmpty(PropertyName)) return "";
-            PropertyInfo p = item.GetType().GetProperty(PropertyName);
-            return p?.GetValue(item)?.ToString() ?? "";
-        }
     }
 
     /// <summary>Headless grid: holds ItemsSource, Columns and SelectedItem (select a row by setting SelectedItem).</summary>
@@ -85,16 +74,5 @@ namespace Telerik.XamarinForms.DataGrid
         public DataGridBorderStyle RowBackgroundStyle { get; set; }
         public DataGridBorderStyle AlternateRowBackgroundStyle { get; set; }
         public DataGridBorderStyle SelectionStyle { get; set; }
-
-        /// <summary>The rows' cell texts for the visible columns, one array per item (for tests and printing).</summary>
-        public List<string[]> GetRowTexts()
-        {
-            var rows = new List<string[]>();
-            var cols = new List<DataGridTextColumn>();
-            foreach (var c in Columns) if (c.IsVisible) cols.Add(c);
-            foreach (var item in ItemsHelper.ToList(ItemsSource))
-                rows.Add(cols.ConvertAll(c => c.GetCellText(item)).ToArray());
-            return rows;
-        }
     }
 }

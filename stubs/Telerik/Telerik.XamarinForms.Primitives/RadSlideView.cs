@@ -8,7 +8,7 @@ namespace Telerik.XamarinForms.Primitives
 {
     /// <summary>
     /// Headless slide view: VisibleIndex (kept equal to SelectedIndex) picks the item shown as Content;
-    /// View items are shown as they are, others through ItemTemplate. Slide by setting VisibleIndex or calling SlideNext/SlidePrevious.
+    /// View items are shown as they are, others through ItemTemplate. Slide by setting VisibleIndex.
     /// </summary>
     public class RadSlideView : ContentView
     {
@@ -27,9 +27,6 @@ namespace Telerik.XamarinForms.Primitives
         public int VisibleIndex { get => (int)GetValue(VisibleIndexProperty); set => SetValue(VisibleIndexProperty, value); }
         public int SelectedIndex { get => (int)GetValue(SelectedIndexProperty); set => SetValue(SelectedIndexProperty, value); }
         public double SlideButtonsSize { get => (double)GetValue(SlideButtonsSizeProperty); set => SetValue(SlideButtonsSizeProperty, value); }
-
-        public void SlideNext() { if (VisibleIndex < ItemsHelper.ToList(ItemsSource).Count - 1) VisibleIndex++; }
-        public void SlidePrevious() { if (VisibleIndex > 0) VisibleIndex--; }
 
         void OnIndexChanged(int index)
         {
