@@ -27,7 +27,8 @@ namespace ValvoLix.Tests
             field.SetValue(focusedKey, false);
         }
 
-        static T Field<T>(Airwaybill page, string name) => (T)typeof(Airwaybill)
+        /// <summary>A control the page keeps in a private field (named in XAML or built in code).</summary>
+        internal static T Field<T>(object page, string name) => (T)page.GetType()
             .GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
 
         static string NewManifest(int pieces, string weight) =>

@@ -19,10 +19,6 @@ namespace ValvoLix.Tests
         internal static string Save(string endpoint, JObject record) =>
             new ServiceHelper().SaveData(endpoint, record.ToString()).responsetxt;
 
-        /// <summary>The history page builds its lists in code, so they are reached by field.</summary>
-        static T Field<T>(ConsignmentHistory history, string name) => (T)typeof(ConsignmentHistory)
-            .GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(history);
-
         [Fact]
         public void HistoryListsSavedRecordsAndOpensTheSelectedOne() => HeadlessPlatform.Run(() =>
         {
@@ -40,7 +36,7 @@ namespace ValvoLix.Tests
             Assert.Contains(manifest, vm.ManifestDetails.Select(m => m.manifest_number));
             Assert.Contains(awb, vm.AWBDetails.Select(a => a.airwaybill_no));
 
-            Field<RadListView>(history, "ConsignmentList").SelectedItem = vm.ConsignmentData.First(c => c.consignment_number == second);
+            AirwaybillTests.Field<RadListView>(history, "ConsignmentList").SelectedItem = vm.ConsignmentData.First(c => c.consignment_number == second);
             HeadlessPlatform.DoEvents();
             var booking = (ConsignmentBookingViewModel)tabs.Items[1].Content.BindingContext;
             Assert.Equal(second, booking.consignment_number);
@@ -54,8 +50,8 @@ namespace ValvoLix.Tests
 
             tabs.SelectedItem = tabs.Items[0];
             history = (ConsignmentHistory)tabs.Items[0].Content;
-            Field<RadSlideView>(history, "slideView").SelectedIndex = 1;
-            Field<RadListView>(history, "ManifestList").SelectedItem = ((ConsignmentHistoryViewModel)history.BindingContext).ManifestDetails.First(m => m.manifest_number == manifest);
+            AirwaybillTests.Field<RadSlideView>(history, "slideView").SelectedIndex = 1;
+            AirwaybillTests.Field<RadListView>(history, "ManifestList").SelectedItem = ((ConsignmentHistoryViewModel)history.BindingContext).ManifestDetails.First(m => m.manifest_number == manifest);
             HeadlessPlatform.DoEvents();
             Assert.Same(tabs.Items[2], tabs.SelectedItem);
             Assert.Equal(manifest, ((ManifestViewModel)tabs.Items[2].Content.BindingContext).manifest_number);

@@ -7,7 +7,6 @@ using ValvoLix.Views;
 using Xamarin.Forms;
 using Stubs.Platform;
 using Xunit;
-using Alerts = Stubs.Platform.HeadlessPlatform;
 
 namespace ValvoLix.Tests
 {
@@ -26,12 +25,18 @@ namespace ValvoLix.Tests
         static string Alert(int before)
         {
             HeadlessPlatform.DoEvents();
-            return Alerts.Alerts.ElementAtOrDefault(before);
+            return HeadlessPlatform.Alerts.ElementAtOrDefault(before);
         }
 
         /// <summary>The page's picker with the given ClassId, as the user sees it.</summary>
         static Picker Picker(Element element, string classId) => element is Picker p && p.ClassId == classId ? p
             : ((IElementController)element).LogicalChildren.Select(c => Picker(c, classId)).FirstOrDefault(c => c != null);
+
+        static OffLoadViewModel OpenOffload(RadTabView tabs)
+        {
+            tabs.SelectedItem = tabs.Items[4];
+            return (OffLoadViewModel)((OffLoad)tabs.Items[4].Content).BindingContext;
+        }
 
         static ManifestViewModel NewManifest(LandingPage landing, RadTabView tabs)
         {
@@ -64,7 +69,7 @@ namespace ValvoLix.Tests
             string remarks = "two consignments " + first;
             vm.remarks = remarks;
 
-            int before = Alerts.Alerts.Count;
+            int before = HeadlessPlatform.Alerts.Count;
             vm.SaveCommand.Execute(null);
             Assert.Equal("Success: " + Constants.Msg_Saved_Success, Alert(before));
 
@@ -81,7 +86,7 @@ namespace ValvoLix.Tests
             Assert.Equal("Road", reopened.mode_of_transportdesc);
             Assert.Equal(new object[] { "New Delhi", "Mumbai", "Road" }, new[] { "Origin", "Destination", "Modeoftransport" }.Select(c => Picker(tabs.Items[2].Content, c).SelectedItem));
 
-            before = Alerts.Alerts.Count;
+            before = HeadlessPlatform.Alerts.Count;
             reopened.SaveCommand.Execute(null);
             Assert.Equal("Success: " + Constants.Msg_Saved_Success, Alert(before));
             stored = JObject.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetManifestRecDetails + stored["manifest_id"]));
@@ -95,7 +100,7 @@ namespace ValvoLix.Tests
             var vm = NewManifest(landing, landing.FindByName<RadTabView>("tabView"));
             vm.no_of_pieces = "1";
             vm.weight = "1";
-            int before = Alerts.Alerts.Count;
+            int before = HeadlessPlatform.Alerts.Count;
             vm.SaveCommand.Execute(null);
             Assert.Equal(Constants.Msg_Heading_Error + ": " + Constants.Msg_ConsMandatory, Alert(before));
         });
@@ -109,17 +114,16 @@ namespace ValvoLix.Tests
             var vm = NewManifest(landing, tabs);
             vm.consignment_no = no;
             vm.AddConsignmentCommand.Execute(null);
-            int before = Alerts.Alerts.Count;
+            int before = HeadlessPlatform.Alerts.Count;
             vm.SaveCommand.Execute(null);
             Alert(before);
 
-            tabs.SelectedItem = tabs.Items[4];
-            var offload = (OffLoadViewModel)((OffLoad)tabs.Items[4].Content).BindingContext;
+            var offload = OpenOffload(tabs);
             Assert.Contains(no, offload.CnsigNoList);
             offload.consignment_no = no;
             Assert.StartsWith("MF", offload.manifest_number);
             offload.remarks = "damaged";
-            before = Alerts.Alerts.Count;
+            before = HeadlessPlatform.Alerts.Count;
             offload.SaveCommand.Execute(null);
             Assert.Equal("Success: " + Constants.Msg_Saved_Success, Alert(before));
             var stored = JArray.Parse(new ServiceHelper().GetWebServiceJsonResponse("GetConsignmentRecords"))
@@ -133,9 +137,8 @@ namespace ValvoLix.Tests
         {
             var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
             var tabs = landing.FindByName<RadTabView>("tabView");
-            tabs.SelectedItem = tabs.Items[4];
-            var offload = (OffLoadViewModel)((OffLoad)tabs.Items[4].Content).BindingContext;
-            int before = Alerts.Alerts.Count;
+            var offload = OpenOffload(tabs);
+            int before = HeadlessPlatform.Alerts.Count;
             offload.SaveCommand.Execute(null);
             Assert.Equal(Constants.Msg_Heading_Error + ": " + Constants.Msg_AllMandatory, Alert(before));
         });
@@ -176,11 +179,10 @@ namespace ValvoLix.Tests
             service.SaveData(Constants.Srv_SaveManifestChild, new JArray(numbers.Select((no, i) => new JObject { ["ManifestNumberId"] = manifests[i / 2].code, ["ConsignmentNumber"] = no })).ToString());
             var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
             var tabs = landing.FindByName<RadTabView>("tabView");
-            tabs.SelectedItem = tabs.Items[4];
-            var offload = (OffLoadViewModel)((OffLoad)tabs.Items[4].Content).BindingContext;
+            var offload = OpenOffload(tabs);
             offload.manifest_number = manifests[0].responsetxt;
             offload.remarks = "short shipped";
-            int before = Alerts.Alerts.Count;
+            int before = HeadlessPlatform.Alerts.Count;
             offload.SaveCommand.Execute(null);
             Assert.Equal("Success: " + Constants.Msg_Saved_Success, Alert(before));
             var status = JArray.Parse(service.GetWebServiceJsonResponse("GetConsignmentRecords")).ToDictionary(c => (string)c["consignment_number"], c => (string)c["status_code"]);
