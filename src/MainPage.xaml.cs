@@ -11,9 +11,9 @@ namespace ValvoLix
 	public partial class MainPage : ContentPage
 	{
 		/// <summary>
-		/// Static, so this is read once per app run; a later sign-in keeps the earlier user id.
+		/// Read at each use, so a later sign-in changes it.
 		/// </summary>
-		private static string userid = App.Current.Properties[Constants.App_Prop_UserId].ToString();
+		private static string userid => App.Current.Properties[Constants.App_Prop_UserId].ToString();
 		private static string LogClassName = MethodBase.GetCurrentMethod().DeclaringType.Name.ToString();
 		public LoggerHelper ObjLogger = new LoggerHelper();
 		public MainPage()

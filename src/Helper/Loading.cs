@@ -6,12 +6,12 @@ using Xamarin.Forms;
 namespace ValvoLix.Helper
 {
     /// <summary>
-    /// Adds a busy overlay to pages and views. The static userid initialiser throws if the user id
-    /// property is absent when this class is first used.
+    /// Adds a busy overlay to pages and views. The static userid throws if the user id property is
+    /// absent when it is read.
     /// </summary>
     public static class Loading
     {
-        private static string userid = Application.Current.Properties[Constants.App_Prop_UserId].ToString();
+        private static string userid => Application.Current.Properties[Constants.App_Prop_UserId].ToString();
         static string LogClassName = MethodBase.GetCurrentMethod().DeclaringType.Name.ToString();
         /*Call Logger*/
         public static LoggerHelper ObjLogger = new LoggerHelper();

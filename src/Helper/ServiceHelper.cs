@@ -19,7 +19,7 @@ namespace ValvoLix.Helper
         public static string WebServiceURL = "https://logistics-service.example/Mobile.svc/";
         public static string WebServicePDFURL = "https://logistics-service.example/PDFService.svc/";
         private static string LogClassName = MethodBase.GetCurrentMethod().DeclaringType.Name.ToString();
-        private static string userid = Application.Current.Properties[Constants.App_Prop_UserId].ToString();
+        private static string userid => Application.Current.Properties[Constants.App_Prop_UserId].ToString();
 
         /*Call Logger*/
         public LoggerHelper ObjLogger = new LoggerHelper();

@@ -25,10 +25,10 @@ namespace ValvoLix.ViewModel
         public static long? Selected_Id { get; set; }
 
         /// <summary>
-        /// Read once, when the type is first used, and kept for the life of the process. The user
-        /// id property must already exist by then, or the type initializer throws.
+        /// Read at each use, so it is the signed-in user's id. The user id property must exist, or
+        /// it throws.
         /// </summary>
-        private static string userid = Application.Current.Properties[Constants.App_Prop_UserId].ToString();
+        private static string userid => Application.Current.Properties[Constants.App_Prop_UserId].ToString();
         /// <summary>
         /// Inside a static initializer this resolves to this class's name, which is used to tag log
         /// entries.

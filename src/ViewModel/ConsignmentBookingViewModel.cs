@@ -26,11 +26,10 @@ namespace ValvoLix.ViewModel
         #region "Variables"
 
         /// <summary>
-        /// Static, so it is read once when the type is first used and shared by all instances. The
-        /// user id property must exist by then. The save and status methods read the property again
-        /// instead.
+        /// Read at each use, so it is the signed-in user's id. The user id property must exist.
+        /// The save and status methods read the property directly.
         /// </summary>
-        private static string userid = Application.Current.Properties[Constants.App_Prop_UserId].ToString();
+        private static string userid => Application.Current.Properties[Constants.App_Prop_UserId].ToString();
         ServiceHelper objSerHpr = new ServiceHelper();
         public LoggerHelper ObjLogger = new LoggerHelper();
         /// <summary>

@@ -15,7 +15,7 @@ namespace ValvoLix.ViewModel
     public class ConsignmentHistoryViewModel : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged = (e, t) => { };
-        private static string userid = Application.Current.Properties[Constants.App_Prop_UserId].ToString();
+        private static string userid => Application.Current.Properties[Constants.App_Prop_UserId].ToString();
         private static string LogClassName = MethodBase.GetCurrentMethod().DeclaringType.Name.ToString();
         public LoggerHelper ObjLogger = new LoggerHelper();
         private ServiceHelper objSerHpr = new ServiceHelper();

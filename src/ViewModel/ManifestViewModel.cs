@@ -26,10 +26,9 @@ namespace ValvoLix.ViewModel
         /// </summary>
         public event PropertyChangedEventHandler PropertyChanged = (e, t) => { };
         /// <summary>
-        /// Read once, when the type is first used, so it holds the user id current at that time.
-        /// The key must already exist.
+        /// Read at each use, so it holds the user id current at that time. The key must exist.
         /// </summary>
-        private static string userid = Application.Current.Properties[Constants.App_Prop_UserId].ToString();
+        private static string userid => Application.Current.Properties[Constants.App_Prop_UserId].ToString();
         private static string LogClassName = MethodBase.GetCurrentMethod().DeclaringType.Name.ToString();
 
         /// <summary>

@@ -42,11 +42,10 @@ namespace ValvoLix.ViewModel
         public LoggerHelper ObjLogger = new LoggerHelper();
 
         /// <summary>
-        /// Read once, when the type is first used. The user id must already be in
-        /// Application.Current.Properties before the first instance is created, otherwise the type
-        /// cannot initialise.
+        /// Read at each use. The user id must be in Application.Current.Properties, otherwise it
+        /// throws.
         /// </summary>
-        private static string userid = Application.Current.Properties[Constants.App_Prop_UserId].ToString();
+        private static string userid => Application.Current.Properties[Constants.App_Prop_UserId].ToString();
 
         //Status To Check triggering source
         public static string TriggeredBy = "";

@@ -11,10 +11,9 @@ namespace ValvoLix.Views
     public partial class Airwaybill : ContentView
     {
         /// <summary>
-        /// Read once, when the type is first used; throws if the user id property is absent, so a
-        /// user id must be stored before this view is created.
+        /// Read at each use; throws if the user id property is absent.
         /// </summary>
-        private static string userid = Application.Current.Properties[Constants.App_Prop_UserId].ToString();
+        private static string userid => Application.Current.Properties[Constants.App_Prop_UserId].ToString();
         /// <summary>
         /// Holds this type's name for use in log entries.
         /// </summary>

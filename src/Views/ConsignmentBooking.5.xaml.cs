@@ -11,7 +11,7 @@ namespace ValvoLix.Views
 {
     public partial class ConsignmentBooking : ContentView
     {
-        static string userid = Application.Current.Properties[Constants.App_Prop_UserId].ToString();
+        static string userid => Application.Current.Properties[Constants.App_Prop_UserId].ToString();
         static string LogClassName = MethodInfo.GetCurrentMethod().DeclaringType.Name.ToString();
     }
 }

@@ -11,10 +11,9 @@ namespace ValvoLix.Views
     {
 
         /// <summary>
-        /// Static, so it is read once when the class is first used; later sign-ins keep the first
-        /// user's id, and a missing key throws then.
+        /// Read at each use, so it is the signed-in user's id; a missing key throws then.
         /// </summary>
-        static string userid = Application.Current.Properties[ValvoLix.Helper.Constants.App_Prop_UserId].ToString();
+        static string userid => Application.Current.Properties[ValvoLix.Helper.Constants.App_Prop_UserId].ToString();
         /// <summary>
         /// Resolves to "ConsignmentHistory" at type initialisation.
         /// </summary>

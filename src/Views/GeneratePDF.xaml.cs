@@ -16,10 +16,9 @@ namespace ValvoLix.Views
         Helper.ServiceHelper objSerHpr = new Helper.ServiceHelper();
         public LoggerHelper ObjLogger = new LoggerHelper();
         /// <summary>
-        /// Read once, when the class is first used, so later user changes are not picked up; a
-        /// missing key makes every later construction fail.
+        /// Read at each use, so a later sign-in is picked up; a missing key throws.
         /// </summary>
-        private static string userid = Application.Current.Properties[Constants.App_Prop_UserId].ToString();
+        private static string userid => Application.Current.Properties[Constants.App_Prop_UserId].ToString();
         /// <summary>
         /// Evaluated inside the static initializer, so DeclaringType is this class.
         /// </summary>

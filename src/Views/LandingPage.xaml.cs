@@ -19,10 +19,9 @@ namespace ValvoLix.Views
     public partial class LandingPage : ContentPage
     {
         /// <summary>
-        /// Read once, when the class is first used, and shared by every instance. The user id
-        /// property must already be set before the first LandingPage is built.
+        /// Read at each use, so it is the signed-in user's id. The user id property must be set.
         /// </summary>
-        private static string userid = Application.Current.Properties[Constants.App_Prop_UserId].ToString();
+        private static string userid => Application.Current.Properties[Constants.App_Prop_UserId].ToString();
         /// <summary>
         /// This is the logging name for every entry, exit and error record written by this page.
         /// </summary>

@@ -20,11 +20,10 @@ namespace ValvoLix.Views
         //TextBox Control View Declaration
         private List<SetVisiblity> LstTextboxId = new List<SetVisiblity>();
         /// <summary>
-        /// Read once, when the class is first used, so every log line on this page carries the id
-        /// held in application properties at that moment. A missing key throws before any page is
-        /// built.
+        /// Read at each use, so every log line on this page carries the id held in application
+        /// properties at that moment. A missing key throws then.
         /// </summary>
-        private static string userid = Application.Current.Properties[Constants.App_Prop_UserId].ToString();
+        private static string userid => Application.Current.Properties[Constants.App_Prop_UserId].ToString();
         private static string LogClassName = MethodBase.GetCurrentMethod().DeclaringType.Name.ToString();
         #endregion
         public Login()

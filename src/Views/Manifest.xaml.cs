@@ -15,10 +15,9 @@ namespace ValvoLix.Views
     public partial class Manifest : ContentView
     {
         /// <summary>
-        /// Read once, when the type initialises. Application.Current.Properties must already hold
-        /// the user id before the first Manifest is built, otherwise the type initialiser throws.
+        /// Read at each use. Application.Current.Properties must hold the user id, otherwise it throws.
         /// </summary>
-        static string userid = Application.Current.Properties[ValvoLix.Helper.Constants.App_Prop_UserId].ToString();
+        static string userid => Application.Current.Properties[ValvoLix.Helper.Constants.App_Prop_UserId].ToString();
         static string LogClassName = MethodBase.GetCurrentMethod().DeclaringType.Name.ToString();
         readonly ServiceHelper objSerHpr = new ServiceHelper();
         readonly ValvoLix.ViewModel.ManifestViewModel vm = new ValvoLix.ViewModel.ManifestViewModel();

@@ -20,7 +20,7 @@ namespace ValvoLix.Views
         /// <summary>
         /// The userid
         /// </summary>
-        private static string userid = Application.Current.Properties[Constants.App_Prop_UserId].ToString();
+        private static string userid => Application.Current.Properties[Constants.App_Prop_UserId].ToString();
         /// <summary>
         /// The log class name
         /// </summary>

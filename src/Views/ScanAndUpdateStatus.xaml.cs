@@ -19,10 +19,9 @@ namespace ValvoLix.Views
     {
         private byte[] Signature;
         /// <summary>
-        /// Static, so it is read once for the whole type, on first use. The user id property must
-        /// be set before the first instance is built, and later logins do not change it.
+        /// Read at each use, so a later login changes it. The user id property must be set.
         /// </summary>
-        private static string userid = Application.Current.Properties[Helper.Constants.App_Prop_UserId].ToString();
+        private static string userid => Application.Current.Properties[Helper.Constants.App_Prop_UserId].ToString();
         private static string LogClassName = MethodBase.GetCurrentMethod().DeclaringType.Name.ToString();
         Helper.ServiceHelper objSerHpr = new Helper.ServiceHelper();
         public Helpers.LoggerHelper ObjLogger = new Helpers.LoggerHelper();

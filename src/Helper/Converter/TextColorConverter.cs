@@ -13,7 +13,7 @@ namespace ValvoLix.Helper.Converter
     /// </summary>
     public class TextColorConverter : IValueConverter
     {
-        private static string userid = Application.Current.Properties[Constants.App_Prop_UserId].ToString();
+        private static string userid => Application.Current.Properties[Constants.App_Prop_UserId].ToString();
         static string LogClassName = MethodBase.GetCurrentMethod().DeclaringType.Name.ToString();
         /*Call Logger*/
         public static LoggerHelper ObjLogger = new LoggerHelper();
