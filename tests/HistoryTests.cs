@@ -56,5 +56,22 @@ namespace ValvoLix.Tests
             Assert.Same(tabs.Items[2], tabs.SelectedItem);
             Assert.Equal(manifest, ((ManifestViewModel)tabs.Items[2].Content.BindingContext).manifest_number);
         });
+
+        [Fact]
+        public void ConnectingListChangeWithNothingSelectedOnTheSlideOpensNoRecord() => HeadlessPlatform.Run(() =>
+        {
+            string no = Save(Constants.Srv_SaveConsg, new JObject { ["consignee_name"] = "History Stale", ["createby"] = 301 });
+            var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
+            var tabs = landing.FindByName<RadTabView>("tabView");
+            var history = (ConsignmentHistory)tabs.Items[0].Content;
+            AirwaybillTests.Field<RadSlideView>(history, "slideView").SelectedIndex = 1;
+            // An id left by an earlier tap whose record did not open.
+            ConsignmentBookingViewModel.SelectedConsign_Id = ((ConsignmentHistoryViewModel)history.BindingContext).ConsignmentData.First(c => c.consignment_number == no).consignment_id;
+            AirwaybillTests.Field<RadListView>(history, "ConsignmentList").SelectedItem = ((ConsignmentHistoryViewModel)history.BindingContext).ConsignmentData.First();
+            HeadlessPlatform.DoEvents();
+            bool opened = tabs.SelectedItem != tabs.Items[0];
+            ConsignmentBookingViewModel.SelectedConsign_Id = -1;
+            Assert.False(opened);
+        });
     }
 }

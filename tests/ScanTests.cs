@@ -90,6 +90,57 @@ namespace ValvoLix.Tests
             Assert.Equal("RTD", (string)Stored(second.code)["status_code"]);
         });
 
+        /// <summary>Saves a consignment and scans it on the delivery person's Update Status tab.</summary>
+        static ScanAndUpdateStatus ScanNew(string consignee, out ResponseResult saved)
+        {
+            saved = SaveConsignment(consignee);
+            while (HeadlessPlatform.Alerts.TryDequeue(out _)) { }
+            ShowBarcode(saved.responsetxt);
+            var scan = OpenScan("deliver1", out _);
+            HeadlessPlatform.DoEvents();
+            return scan;
+        }
+
+        [Fact]
+        public void RemarksWithAnAmpersandAreStoredWhole() => HeadlessPlatform.Run(() =>
+        {
+            var scan = ScanNew("Scan Ampersand", out var saved);
+            SignAndPress(scan, "paid & signed", "BtnDeliveredStatus");
+            Assert.True(AlertShown("Success: " + Constants.Msg_StatusUpdated));
+            Assert.Equal("paid & signed", (string)Stored(saved.code)["history"].Last["remarks"]);
+        });
+
+        [Fact]
+        public void UntouchedRemarksStillUpdateTheStatus() => HeadlessPlatform.Run(() =>
+        {
+            var scan = ScanNew("Scan No Remarks", out var saved);
+            SignAndPress(scan, null, "BtnDeliveredStatus");
+            Assert.True(AlertShown("Success: " + Constants.Msg_StatusUpdated));
+            Assert.Equal("DEL", (string)Stored(saved.code)["status_code"]);
+        });
+
+        [Fact]
+        public void StatusWithAnEmptySignaturePadIsRefused() => HeadlessPlatform.Run(() =>
+        {
+            var scan = ScanNew("Scan Unsigned", out var saved);
+            scan.FindByName<RadEntry>("Remarks").Text = "signed later";
+            scan.FindByName<Button>("BtnSignature").SendClicked();
+            scan.FindByName<SignaturePadView>("SignatureView").AddStroke(new Point(5, 5), new Point(60, 30));
+            scan.FindByName<Button>("btnProceed").SendClicked();
+            HeadlessPlatform.DoEvents();
+            scan.FindByName<SignaturePadView>("SignatureView").Clear();
+            scan.FindByName<Button>("BtnDeliveredStatus").SendClicked();
+            Assert.True(AlertShown("Error: Please write your signature to proceed"));
+            Assert.NotEqual("DEL", (string)Stored(saved.code)["status_code"]);
+            Assert.False((bool)Stored(saved.code)["has_signature"]);
+        });
+
+        [Fact]
+        public void AccentedTextIsSavedAsTyped() => HeadlessPlatform.Run(() =>
+        {
+            Assert.Equal("Zoë Müller", (string)Stored(SaveConsignment("Zoë Müller").code)["consignee_name"]);
+        });
+
         [Fact]
         public void ConnectingPersonScanOfAnAirwayBillDepartsItsConsignment() => HeadlessPlatform.Run(() =>
         {

@@ -100,9 +100,9 @@ namespace ValvoLix.Helper
                         resultJson = streamReader.ReadToEnd();
                     }
                 }
-                // An empty body deserialises to null, so the next line throws and the catch
-                // returns the initial empty result.
-                result = JsonConvert.DeserializeObject<ResponseResult>(resultJson);
+                // An empty body deserialises to null, so the initial empty result is kept and
+                // gets the common error.
+                result = JsonConvert.DeserializeObject<ResponseResult>(resultJson) ?? result;
                 result.msg = result.code == 1 ? Constants.Msg_Saved_Success : Constants.Msg_Common_Error;
             }
             catch (Exception ex)
@@ -153,14 +153,14 @@ namespace ValvoLix.Helper
         /// </summary>
         public ResponseResult SaveData(string UrlContent, string jsoncontent)
         {
-            ResponseResult result = new ResponseResult();
+            ResponseResult result = new ResponseResult { code = -1 };
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), nameof(SaveData));
             try
             {
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(WebServiceURL + UrlContent);
                 httpWebRequest.ContentType = "application/json";
                 httpWebRequest.Method = "POST";
-                byte[] jsonbyte = Encoding.ASCII.GetBytes(jsoncontent);
+                byte[] jsonbyte = Encoding.UTF8.GetBytes(jsoncontent);
                 httpWebRequest.ContentLength = jsonbyte.Length;
                 Stream stream = httpWebRequest.GetRequestStream();
                 stream.Write(jsonbyte, 0, jsonbyte.Length);
@@ -176,7 +176,7 @@ namespace ValvoLix.Helper
                         resultJson = streamReader.ReadToEnd();
                     }
                 }
-                result = JsonConvert.DeserializeObject<ResponseResult>(resultJson);
+                result = JsonConvert.DeserializeObject<ResponseResult>(resultJson) ?? result;
                 result.msg = result.code != -1 ? Constants.Msg_Saved_Success : Constants.Msg_Common_Error;
             }
             catch (Exception ex)

@@ -144,10 +144,13 @@ namespace ValvoLix.Views
                         AirwaybillViewModel.Selected_Id = ((mobile_awbhistory)AWBList.SelectedItem).airwaybill_id;
                         
                     }
+                    else
+                    {
+                        return;
+                    }
 
-                    // Unlike the other roles, this runs even when no list matched the current
-                    // slide, so the landing page's edit command fires with whichever id was stored
-                    // by an earlier selection.
+                    // Runs only when a list matched the current slide, so the landing page's edit
+                    // command opens the record just selected.
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         LandingPage landing = (LandingPage)Navigation.NavigationStack.LastOrDefault();

@@ -25,8 +25,8 @@ namespace ValvoLix.Views
                 // name. Every matching resource is appended to the same stream.
                 if (res.Contains(faceName))
                 {
-                    assembly.GetManifestResourceStream(res)
-                            .CopyTo(memStream);
+                    using (var stream = assembly.GetManifestResourceStream(res))
+                        stream.CopyTo(memStream);
                 }
             }
             // When nothing matches, this is an empty array rather than null.

@@ -147,7 +147,7 @@ namespace ValvoLix.Views
                     string userid = Application.Current.Properties[Helper.Constants.App_Prop_UserId].ToString();
                     ObjLogger.Log(LogClassName, Helper.Constants.LogKeyWord_DBEntry, Helper.Constants.Log_Type.Info.ToString(), userid);
                     // The trimmed scanned text is appended as the consigno query value.
-                    string strResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_CheckConsignmentNo + "consigno=" + ScannedCode.Text.ToString().Trim());
+                    string strResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_CheckConsignmentNo + "consigno=" + Uri.EscapeDataString(ScannedCode.Text.ToString().Trim()));
                     if (!string.IsNullOrWhiteSpace(strResult))
                     {
                         Helper.ResponseResult objResponseResult = new Helper.ResponseResult();
@@ -188,7 +188,7 @@ namespace ValvoLix.Views
                     string userid = Application.Current.Properties[Helper.Constants.App_Prop_UserId].ToString();
                     ObjLogger.Log(LogClassName, Helper.Constants.LogKeyWord_DBEntry, Helper.Constants.Log_Type.Info.ToString(), userid);
                     // The scanned text is appended as the airwaybillno query value.
-                    string strResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_CheckAWBNo + "airwaybillno=" + ScannedCode.Text);
+                    string strResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_CheckAWBNo + "airwaybillno=" + Uri.EscapeDataString(ScannedCode.Text));
                     if (!string.IsNullOrWhiteSpace(strResult))
                     {
                         Helper.ResponseResult objResponseResult = new Helper.ResponseResult();
@@ -237,13 +237,15 @@ namespace ValvoLix.Views
                         if (signatureImage == null)
                         {
                             await Application.Current.MainPage.DisplayAlert("Error", "Please write your signature to proceed", "OK");
+                            return;
                         }
                         else
                         {
                             Signature = ReadAllBytes(signatureImage);
-                            if (Signature == null || Signature.Length < 0)
+                            if (Signature == null || Signature.Length == 0)
                             {
                                 await Application.Current.MainPage.DisplayAlert("Error", "Please write your signature to proceed", "OK");
+                                return;
                             }
                         }
                     }
@@ -276,7 +278,7 @@ namespace ValvoLix.Views
                                 // connecting staff keep the default "awb" type.
                                 Type = "consignment";
                             }
-                            string strResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_UpdateAWBStatus + "AWBID=" + ScannedCode.Text.ToString().Trim() + "&updatedby=" + userId + "&Status=" + StatusCd + "&remarks=" + Remarks.Text.Trim() + "&Type=" + Type);
+                            string strResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_UpdateAWBStatus + "AWBID=" + Uri.EscapeDataString(ScannedCode.Text.ToString().Trim()) + "&updatedby=" + userId + "&Status=" + StatusCd + "&remarks=" + Uri.EscapeDataString(Remarks.Text?.Trim() ?? "") + "&Type=" + Type);
                             // The signature upload is independent of the status result. It runs
                             // whenever signature bytes exist, before the status response is
                             // checked.
@@ -303,7 +305,7 @@ namespace ValvoLix.Views
                                 // already updated.
                                 if (objResponseResult.code == 1 && Application.Current.Properties[Helper.Constants.App_Prop_UserType].ToString() == Helper.Constants.ModuleNm_DeliverPerson)
                                 {
-                                    string strSMSResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_SendDeliveryStatusSMS + ScannedCode.Text.ToString().Trim());
+                                    string strSMSResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_SendDeliveryStatusSMS + Uri.EscapeDataString(ScannedCode.Text.ToString().Trim()));
                                     if (!string.IsNullOrWhiteSpace(strSMSResult))
                                     {
                                         Helper.ResponseResult objSMSResponseResult = new Helper.ResponseResult();
@@ -351,6 +353,7 @@ namespace ValvoLix.Views
                 BtnSignature.IsVisible = false;
                 // Clears the drawn strokes so the next consignment starts with a blank pad.
                 SignatureView.Clear();
+                Signature = null;
 
             }
             catch (Exception ex)
