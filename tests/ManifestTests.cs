@@ -38,6 +38,15 @@ namespace ValvoLix.Tests
             return (OffLoadViewModel)((OffLoad)tabs.Items[4].Content).BindingContext;
         }
 
+        /// <summary>Puts the manifest on a new airway bill, numbered "AWB" and the manifest number.</summary>
+        static string OnBill(string manifestNo)
+        {
+            var service = new ServiceHelper();
+            var awb = service.SaveData(Constants.Srv_SaveAWB, new JObject { ["airwaybill_no"] = "AWB" + manifestNo }.ToString());
+            service.SaveData(Constants.Srv_SaveAWBChild, new JArray(new JObject { ["awb_id"] = awb.code, ["manifest_number"] = manifestNo }).ToString());
+            return "AWB" + manifestNo;
+        }
+
         static ManifestViewModel NewManifest(LandingPage landing, RadTabView tabs)
         {
             landing.CreateNewManifestCommand.Execute(null);
@@ -76,6 +85,9 @@ namespace ValvoLix.Tests
             var stored = JArray.Parse(new ServiceHelper().GetWebServiceJsonResponse("GetManifestRecords"))
                 .Single(m => (string)m["remarks"] == remarks);
             Assert.Equal("5", (string)stored["no_of_pieces"]);
+            string bill = OnBill((string)stored["manifest_number"]);
+            ManifestViewModel.Selected_Id = (long)stored["manifest_id"];
+            Assert.Equal((int)stored["mode_of_transport"], new ManifestViewModel().mode_of_transport);
             ManifestViewModel.Selected_Id = (long)stored["manifest_id"];
             landing.EditCommand.Execute(null);
             var reopened = (ManifestViewModel)((Manifest)tabs.Items[2].Content).BindingContext;
@@ -91,6 +103,7 @@ namespace ValvoLix.Tests
             Assert.Equal("Success: " + Constants.Msg_Saved_Success, Alert(before));
             stored = JObject.Parse(new ServiceHelper().GetWebServiceJsonResponse(Constants.Srv_GetManifestRecDetails + stored["manifest_id"]));
             Assert.Equal(new[] { "New Delhi", "Mumbai", "Road" }, new[] { "origindesc", "destinationdesc", "mode_of_transportdesc" }.Select(k => (string)stored[k]));
+            Assert.Equal(bill, (string)stored["airwaybill_no"]);
         });
 
         [Fact]
@@ -138,6 +151,19 @@ namespace ValvoLix.Tests
             var landing = LoginTests.LogIn(LoginTests.FreshApp(), "connect1");
             var tabs = landing.FindByName<RadTabView>("tabView");
             var offload = OpenOffload(tabs);
+            int before = HeadlessPlatform.Alerts.Count;
+            offload.SaveCommand.Execute(null);
+            Assert.Equal(Constants.Msg_Heading_Error + ": " + Constants.Msg_AllMandatory, Alert(before));
+        });
+
+        [Fact]
+        public void OffloadOfAManifestOnABillWithoutConsignmentOrRemarksShowsTheMandatoryMessage() => HeadlessPlatform.Run(() =>
+        {
+            string manifest = new ServiceHelper().SaveData(Constants.Srv_SaveManifest, "{}").responsetxt;
+            string bill = OnBill(manifest);
+            var offload = OpenOffload(LoginTests.LogIn(LoginTests.FreshApp(), "connect1").FindByName<RadTabView>("tabView"));
+            offload.manifest_number = manifest;
+            Assert.Equal(bill, offload.airwaybill_no);
             int before = HeadlessPlatform.Alerts.Count;
             offload.SaveCommand.Execute(null);
             Assert.Equal(Constants.Msg_Heading_Error + ": " + Constants.Msg_AllMandatory, Alert(before));

@@ -174,8 +174,7 @@ namespace ValvoLix.ViewModel
             get { return destinationcd; }
             set
             {
-                // Null is ignored, and the previous code is kept.
-                if (value != null) { destinationcd = value; }
+                destinationcd = value;
                 PropertyChanged(this, new PropertyChangedEventArgs("destination"));
             }
         }
@@ -510,6 +509,7 @@ namespace ValvoLix.ViewModel
                                 weight = weight,
                                 mode_of_transport = mode_of_transport,
                                 manifest_number = manifest_number,
+                                airwaybill_no = airwaybill_no,
                                 remarks = remarks,
                                 createby = Application.Current.Properties[Constants.App_Prop_UserId].ToString(),
                                 updateby = Application.Current.Properties[Constants.App_Prop_UserId].ToString()
@@ -551,6 +551,11 @@ namespace ValvoLix.ViewModel
                                     Device.BeginInvokeOnMainThread(updt);
                                 }
                             }
+                            else
+                            {
+                                Msg = Constants.Msg_Common_Error;
+                                MsgType = "Error";
+                            }
                         }
                     });
                     await Application.Current.MainPage.DisplayAlert(MsgType, Msg, "OK");
@@ -562,6 +567,7 @@ namespace ValvoLix.ViewModel
             catch (Exception ex)
             {
                 objSerHpr.insertlogfromMobile(Constants.App_Log, LogClassName, ObjLogger.GetExceptionMessage(ex), Constants.Log_Type.Error.ToString(), userid, System.Reflection.MethodBase.GetCurrentMethod().Name);
+                await Application.Current.MainPage.DisplayAlert(Constants.Msg_Heading_Error, Constants.Msg_Common_Error, Constants.Msg_Options_Ok);
             }
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Exit, Constants.Log_Type.Info.ToString(), userid);
         }
@@ -639,9 +645,7 @@ namespace ValvoLix.ViewModel
                             destinationdesc = result.destinationdesc;
                             weight = result.weight;
                             airwaybill_no = result.airwaybill_no;
-                            // Assigns the backing field, so the setter's mode_of_transport lookup
-                            // and change notification do not run.
-                            modeoftransportdesc = result.modeoftransportdesc;
+                            mode_of_transportdesc = result.modeoftransportdesc;
                             no_of_pieces = result.no_of_pieces;
                             remarks = result.remarks;
                             GetSelectedRecordChildDetails();

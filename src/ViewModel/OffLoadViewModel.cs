@@ -593,10 +593,13 @@ namespace ValvoLix.ViewModel
                                     });
                                 }
                             }
+                            else
+                            {
+                                Msg = Constants.Msg_Common_Error;
+                                MsgType = "Error";
+                            }
                         }
                     });
-                    // If the service returns null, the alert shows whatever Msg and MsgType held
-                    // before.
                     await Application.Current.MainPage.DisplayAlert(MsgType, Msg, "OK");
                     if (IsSuccess)
                     {
@@ -610,6 +613,7 @@ namespace ValvoLix.ViewModel
             catch (Exception ex)
             {
                 ObjLogger.Log(LogClassName, ObjLogger.GetExceptionMessage(ex), Constants.Log_Type.Error.ToString(), userid);
+                await Application.Current.MainPage.DisplayAlert(Constants.Msg_Heading_Error, Constants.Msg_Common_Error, Constants.Msg_Options_Ok);
             }
 
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Exit, Constants.Log_Type.Info.ToString(), userid);

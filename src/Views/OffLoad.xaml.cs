@@ -186,9 +186,9 @@ namespace ValvoLix.Views
                         RowDefinition Row = CommonGrid.FindByName<RowDefinition>(rowId);
                         if (Row != null)
                         {
-                            // Focusing the remarks entry sizes its caption row with a star unit,
-                            // while pickers use 37 absolute units.
-                            Row.Height = new GridLength(37, GridUnitType.Star);
+                            // Focusing the remarks entry opens its caption row to 37 units, as
+                            // the pickers do.
+                            Row.Height = new GridLength(37, GridUnitType.Absolute);
                         }
 
                         Label lbl = (Label)CommonGrid.FindByName(TexboxId.LabelId);
