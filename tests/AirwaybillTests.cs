@@ -137,6 +137,40 @@ namespace ValvoLix.Tests
             Assert.Equal("900", vm.airway_charge);
             Assert.Equal("425", vm.basic_amount);
             Assert.Equal("20121.50", vm.total_charge);
+
+            vm.actual_weight = "";
+            Leave(Field<Telerik.XamarinForms.Input.RadEntry>(page, "Weight"));
+            Assert.Equal(("0", ""), (vm.basic_amount, vm.total_charge));
+        });
+
+        [Fact]
+        public void DiscountLowersTheDirectTotalAndAnotherCarrierClearsTheNumber() => HeadlessPlatform.Run(() =>
+        {
+            var (_, page) = OpenNewAwb();
+            var vm = Fill(page, "DIS" + DateTime.UtcNow.Ticks);
+            vm.discount = "25";
+            Leave(Field<StackLayout>(page, "stkrowdiscount").Children[1]);
+            Assert.Equal("9440", vm.total_charge);
+
+            vm.carrier_name = "Blue Wings";
+            Assert.Equal("", vm.carrier_number);
+        });
+
+        [Fact]
+        public void NumberTakenBeforeTheSaveIsReportedAsAnError() => HeadlessPlatform.Run(() =>
+        {
+            string m = NewManifest(2, "30"), awbNo = "LATE" + DateTime.UtcNow.Ticks;
+            var (_, page) = OpenNewAwb();
+            var vm = Fill(page, awbNo);
+            Field<Picker>(page, "pckManifest").SelectedItem = m;
+            vm.AddManifestCommand.Execute(null);
+            HistoryTests.Save(Constants.Srv_SaveAWB, new JObject { ["airwaybill_no"] = awbNo });
+            while (HeadlessPlatform.Alerts.TryDequeue(out _)) { }
+
+            vm.SaveCommand.Execute(null);
+            HeadlessPlatform.DoEvents();
+            HeadlessPlatform.Alerts.TryDequeue(out string alert);
+            Assert.Equal(Constants.Msg_Heading_Error + ": " + Constants.Msg_Common_Error, alert);
         });
     
         [Fact]

@@ -92,6 +92,7 @@ namespace ValvoLix.Tests
             string alert = SaveAndWaitForAlert(landing);
             string number = alert.Split(' ')[1];
             Assert.Equal("Success: " + number + " " + Constants.Msg_Saved_Success, alert);
+            Assert.Equal(("", "", "", null, null), (vm.consignee_name, vm.no_of_pieces, vm.carriernumber, vm.basic_rate, vm.total_amount));
             var record = (JObject)Records().First(r => (string)r["consignment_number"] == number);
             long id = (long)record["consignment_id"];
             var stored = ScanTests.Stored(id);
@@ -116,13 +117,14 @@ namespace ValvoLix.Tests
         {
             var page = OpenBooking(out var landing);
             int before = Records().Count;
-            Type(page, "ContactNo", "9876501234");
             Type(page, "NoOfPieces", "4");
             Press(page, "AddVol");
             ((ObservableCollection<VolumetricGridSelection>)page.FindByName<RadDataGrid>("grdData").ItemsSource)[0].NoofPieces = 3;
             Assert.Equal("Error: " + Constants.Msg_NoofPiecesValidation, SaveAndWaitForAlert(landing));
 
             ((ConsignmentBookingViewModel)page.BindingContext).GridSource[0].NoofPieces = 4;
+            Assert.Equal("Error: " + Constants.Msg_ValidMobileNo, SaveAndWaitForAlert(landing));
+            Type(page, "ContactNo", "9876501234");
             Assert.Equal("Error: " + Constants.Msg_AllMandatory, SaveAndWaitForAlert(landing));
             Assert.Equal(before, Records().Count);
         });

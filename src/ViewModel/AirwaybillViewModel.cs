@@ -161,12 +161,12 @@ namespace ValvoLix.ViewModel
             get { return c_carrier_name; }
             set
             {
-                // Null is ignored. Any other value, including the empty string Reset assigns,
-                // refetches the carrier number list for that carrier name.
-                if (value != null)
+                // Null and the current name are ignored. Any other value, including the empty string
+                // Reset assigns, clears the number and refetches the number list for that name.
+                if (value != null && value != c_carrier_name)
                 {
                     c_carrier_name = value;
-                    carrier_number = null;
+                    carrier_number = "";
                     GetDropdownItems(Constants.Srv_GetCarrierNoValues + c_carrier_name, "CarrierNo");
                     PropertyChanged(this, new PropertyChangedEventArgs("carrier_name"));
                 }
@@ -880,8 +880,10 @@ namespace ValvoLix.ViewModel
                             }
                             else
                             {
-                                // This exits only the background lambda. The dialog below still
-                                // shows Msg and MsgType as they currently stand.
+                                // The failed header save is reported by the dialog below; this
+                                // exits only the background lambda.
+                                MsgType = "Error";
+                                Msg = Constants.Msg_Common_Error;
                                 return;
                             }
                         }
@@ -898,6 +900,7 @@ namespace ValvoLix.ViewModel
             catch (Exception ex)
             {
                 objSerHpr.insertlogfromMobile(Constants.App_Log, LogClassName, ObjLogger.GetExceptionMessage(ex), Constants.Log_Type.Error.ToString(), userid, MethodBase.GetCurrentMethod().Name);
+                await Application.Current.MainPage.DisplayAlert(Constants.Msg_Heading_Error, Constants.Msg_Common_Error, Constants.Msg_Options_Ok);
             }
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Exit, Constants.Log_Type.Info.ToString(), userid);
         }

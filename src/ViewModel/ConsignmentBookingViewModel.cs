@@ -151,8 +151,8 @@ namespace ValvoLix.ViewModel
         }
 
         /// <summary>
-        /// Null is ignored, but the change is still announced. Reset's null does not clear the
-        /// rate. The same rule holds for gst_amount and total_amount.
+        /// Null is ignored, but the change is still announced. Reset clears the field itself. The
+        /// same rule holds for gst_amount and total_amount.
         /// </summary>
         private decimal? _basic_rate { get; set; }
         public decimal? basic_rate
@@ -1203,8 +1203,8 @@ namespace ValvoLix.ViewModel
         /// <summary>
         /// Checks run in this order: piece count, phone number, consignor for pickup persons,
         /// mandatory fields, then amounts for non-cash payment. After that come the header save and
-        /// the parcel rows save. Any exception is logged and swallowed, and the loading dialog
-        /// closes when its using block ends.
+        /// the parcel rows save. Any exception is logged and reported as the common error, and the
+        /// loading dialog closes when its using block ends.
         /// </summary>
         public async Task SaveConsignment()
         {
@@ -1220,10 +1220,10 @@ namespace ValvoLix.ViewModel
                         // whole input: exactly ten digits starting with 6 to 9. "9876543210"
                         // passes, while "5876543210" and "98765432101" fail. The optional prefix
                         // cannot fit inside ten characters together with the ten digits.
-                        // consignee_contact_no must be non-null here, ahead of the mandatory-field
+                        // An empty or null consignee_contact_no fails here, ahead of the mandatory-field
                         // check.
-                        Boolean IsMobileValid = Regex.Match(consignee_contact_no, "(0/91)?[6-9][0-9]{9}").Success;
-                        if ((consignee_contact_no.ToString()).Length == 10 && IsMobileValid) { }
+                        Boolean IsMobileValid = Regex.Match(consignee_contact_no ?? "", "(0/91)?[6-9][0-9]{9}").Success;
+                        if (IsMobileValid && (consignee_contact_no.ToString()).Length == 10) { }
                         else
                         {
                             await Application.Current.MainPage.DisplayAlert(Constants.Msg_Heading_Error, Constants.Msg_ValidMobileNo, Constants.Msg_Options_Ok);
@@ -1332,6 +1332,7 @@ namespace ValvoLix.ViewModel
                                 var jsonResponse = objServiceHelper.SaveData(Constants.Srv_SaveConsg, jsonString);
                                 ObjLogger.Log(LogClassName, Constants.LogKeyWord_DBExit, Constants.Log_Type.Info.ToString(), userid);
                                 Msg = Constants.Msg_Common_Error;
+                                MsgType = "Error";
                                 ObjLogger.Log(LogClassName, Constants.LogKeyWord_DBExit, Constants.Log_Type.Info.ToString(), userid);
                                 // -1 is the failure code; any other code is the consignment id.
                                 // The id is written to the field, so no change notification is
@@ -1395,14 +1396,15 @@ namespace ValvoLix.ViewModel
             catch (Exception ex)
             {
                 objSerHpr.insertlogfromMobile(Constants.App_Log, LogClassName, ObjLogger.GetExceptionMessage(ex), Constants.Log_Type.Error.ToString(), userid, MethodInfo.GetCurrentMethod().Name);
+                issaveorreload = false;
+                await Application.Current.MainPage.DisplayAlert(Constants.Msg_Heading_Error, Constants.Msg_Common_Error, Constants.Msg_Options_Ok);
             }
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Exit, Constants.Log_Type.Info.ToString(), userid);
         }
 
         /// <summary>
-        /// Returns the form to a new booking. Setters that ignore null keep their previous values:
-        /// consignee_name, no_of_pieces, actual_weight, carriername, carriernumber, basic_rate,
-        /// gst_amount and total_amount. The "" and 0 assignments do go through. Description setters
+        /// Returns the form to a new booking. Text fields whose setters ignore null are cleared with
+        /// "", and basic_rate, gst_amount and total_amount through their fields. Description setters
         /// given "" skip their list lookups, so this does not depend on the lists.
         /// </summary>
         public void Reset()
@@ -1419,19 +1421,19 @@ namespace ValvoLix.ViewModel
                 // A new booking defaults to the current local time.
                 booking_date = DateTime.Now;
                 status = Constants.NewBookingStatus;
-                consignee_name = null;
+                consignee_name = "";
                 consignee_contact_no = null;
                 consignee_address = null;
-                no_of_pieces = null;
-                actual_weight = null;
+                no_of_pieces = "";
+                actual_weight = "";
                 mode_of_transport = null;
                 mode_of_transportdesc = "";
                 mode_of_payment = null;
                 mode_of_paymentdesc = "";
-                carriernumber = null;
+                carriernumber = "";
                 consoleordirect = null;
                 issaveorreload = false;
-                carriername = null;
+                carriername = "";
                 typedesc = "";
                 nature_of_goodsordescription = null;
                 remarks = null;
@@ -1456,6 +1458,9 @@ namespace ValvoLix.ViewModel
                 // New bookings start volumetric, so the piece-count check against the parcel rows
                 // applies.
                 is_volumetric = "Yes";
+                // These setters ignore null, so the fields are cleared directly; the assignments
+                // below announce the change.
+                _gstamt = _basic_rate = _totalamt = null;
                 gst_amount = null;
                 basic_rate = null;
                 total_amount = null;

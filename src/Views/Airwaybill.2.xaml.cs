@@ -25,7 +25,7 @@ namespace ValvoLix.Views
                 {
                     double airchrg = (((viewobjct.airway_charge) != null) && ((viewobjct.airway_charge) != "") && ((viewobjct.airway_charge) != "0") ? Convert.ToDouble(viewobjct.airway_charge) : 0);
                     double rat = (viewobjct.rate != null ? Convert.ToDouble(viewobjct.rate) : 0);
-                    double act_wit = (viewobjct.actual_weight != null ? Convert.ToDouble(viewobjct.actual_weight) : 0);
+                    double act_wit = (viewobjct.actual_weight != null && viewobjct.actual_weight != "" ? Convert.ToDouble(viewobjct.actual_weight) : 0);
                     double prerat = (rat + airchrg);
                     // Per-kg figure with 18% tax applied to rate plus airway charge, and the
                     // airway charge added once more. For example, rate 10 and charge 2 give 12 + 2
@@ -105,7 +105,7 @@ namespace ValvoLix.Views
                         {
                             viewobjct.basic_amount = viewobjct.DirectTarrifData[0].min.ToString();
                         }
-                        double discc;
+                        double discc = 0;
                         if (viewobjct.discount != null && (viewobjct.discount) != "" && (viewobjct.discount).Trim() != "0")
                             discc = Convert.ToDouble(viewobjct.discount);
                         var basicchg = viewobjct.basic_amount != null ? Convert.ToDouble(viewobjct.basic_amount) : 0;
@@ -115,8 +115,8 @@ namespace ValvoLix.Views
                         // the literal "0" rather than "0.00".
                         if ((basicchg) > 0 || (otrrchg) > 0 || (airchg) > 0)
                         {
-                            var totalchrge = (basicchg + otrrchg + airchg);
-                            // 18% tax is added to the sum of basic, other and airway charges and
+                            var totalchrge = (basicchg + otrrchg + airchg - discc);
+                            // The discount comes off the sum of basic, other and airway charges; 18% tax is added and
                             // rounded to 2 places. For example, a sum of 100 gives 118.00.
                             string totalchargee = Math.Round(Convert.ToDecimal(totalchrge + totalchrge * 0.18), 2).ToString();
                             viewobjct.total_charge = totalchargee;

@@ -332,11 +332,15 @@ namespace ValvoLix.Views
                             {
                                 viewModel.isairwaybillvalid = isawbvalid.ToString();
                             }
+                            else
+                            {
+                                viewModel.isairwaybillvalid = "true";
+                            }
                         }
 
                         // Any response to the bill-number check that contains "false" counts as
-                        // taken and raises the alert. A blank or whitespace reply leaves
-                        // isairwaybillvalid as it was, so the previous check's result is reused.
+                        // taken and raises the alert. A blank or whitespace reply puts
+                        // isairwaybillvalid back to "true", as Reset does, so no earlier result is reused.
                         if (viewModel.isairwaybillvalid.Contains("false"))
                         {
                             Acr.UserDialogs.UserDialogs.Instance.Alert(Constants.Msg_Airway_No + AirwayBillNo.Text, Constants.Msg_Heading_Alert, Constants.Msg_Options_Ok);
@@ -350,9 +354,9 @@ namespace ValvoLix.Views
                         Acr.UserDialogs.UserDialogs.Instance.Alert(Constants.Msg_Airwayno + AirwayBillNo.Text, Constants.Msg_Heading_Alert, Constants.Msg_Options_Ok);
                     }
                 }
-                // Changing the weight, chargeable weight or piece count recalculates the total
+                // Changing the weight, chargeable weight, piece count or discount recalculates the total
                 // charge.
-                if(name== "Weight" || name== "Chargeableweight"||name=="NoOfPieces")
+                if(name== "Weight" || name== "Chargeableweight"||name=="NoOfPieces"||name=="Discount")
                 {
                     calculatetotalcharge();
                 }

@@ -608,7 +608,7 @@ namespace ValvoLix.Views
                         foreach (var item in _SelectedVolumetric)
                         {
                             // Every row needs a whole-number NoofPieces. A parse failure here or
-                            // in the field below is logged and falls through to the final true.
+                            // in the field below is logged and fails the check.
                             totalpieces = totalpieces + int.Parse(item.NoofPieces.ToString());
                         }
 
@@ -636,6 +636,7 @@ namespace ValvoLix.Views
             catch (Exception ex)
             {
                 objSerHpr.insertlogfromMobile(Constants.App_Log, LogClassName, ObjLogger.GetExceptionMessage(ex), Constants.Log_Type.Error.ToString(), userid, MethodBase.GetCurrentMethod().Name);
+                return false;
             }
 
             return true;
