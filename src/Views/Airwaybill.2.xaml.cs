@@ -116,8 +116,9 @@ namespace ValvoLix.Views
                         if ((basicchg) > 0 || (otrrchg) > 0 || (airchg) > 0)
                         {
                             var totalchrge = (basicchg + otrrchg + airchg - discc);
-                            // The discount comes off the sum of basic, other and airway charges; 18% tax is added and
-                            // rounded to 2 places. For example, a sum of 100 gives 118.00.
+                            // The discount comes off the sum of basic, other and airway charges; 18%
+                            // tax is added and rounded to 2 places. For example, a sum of 100 gives
+                            // 118.00.
                             string totalchargee = Math.Round(Convert.ToDecimal(totalchrge + totalchrge * 0.18), 2).ToString();
                             viewobjct.total_charge = totalchargee;
                         }
