@@ -593,11 +593,6 @@ namespace ValvoLix.ViewModel
                                     });
                                 }
                             }
-                            else
-                            {
-                                Msg = Constants.Msg_Common_Error;
-                                MsgType = "Error";
-                            }
                         }
                     });
                     await Application.Current.MainPage.DisplayAlert(MsgType, Msg, "OK");
