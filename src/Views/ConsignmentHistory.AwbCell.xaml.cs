@@ -7,7 +7,7 @@ namespace ValvoLix.Views
 {
 	public partial class ConsignmentHistory : ContentView
 	{
-        private static DataTemplate CreateConsignmentTemplate()
+        private static DataTemplate CreateAwbTemplate()
         {
             // The lambda runs for each cell created, so no two cells share view instances.
             return new DataTemplate(() =>

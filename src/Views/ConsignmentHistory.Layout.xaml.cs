@@ -104,7 +104,7 @@ namespace ValvoLix.Views
             AWBReceivingList = CreateHistoryList("AWBReceivingList", 5, new Thickness(0, 0, 0, 35), "AWBReceivingDetails", "AWBReceving_SelectedItem", true);
             ConsList.ItemTemplate = ConsignmentList.ItemTemplate = new DataTemplate(CreateHistoryItemCell);
             ManifestList.ItemTemplate = new DataTemplate(CreateManifestCell);
-            AWBList.ItemTemplate = AWBReceivingList.ItemTemplate = CreateConsignmentTemplate();
+            AWBList.ItemTemplate = AWBReceivingList.ItemTemplate = CreateAwbTemplate();
             InitPickupTemplate();
 
             scroll.Content = CommonGrid;
