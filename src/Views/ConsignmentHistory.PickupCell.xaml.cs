@@ -10,17 +10,17 @@ namespace ValvoLix.Views
 {
 	public partial class ConsignmentHistory : ContentView
 	{
-        DataTemplate dataTemplate;
+        DataTemplate pickupTemplate;
 
         /// <summary>
-        /// Builds the per-item template for the consignment list before Init runs, so the template
-        /// already exists when Init is called.
+        /// Builds the per-item template for the pickup and delivery lists before ApplyPickupTemplate runs, so the template
+        /// already exists when ApplyPickupTemplate is called.
         /// </summary>
         private void InitPickupTemplate()
 		{
             // The factory runs once per realized item, so each card gets its own controls rather
             // than sharing one view tree between rows.
-            dataTemplate = new DataTemplate(() =>
+            pickupTemplate = new DataTemplate(() =>
             {
                 // Five rows of 17, 17, 16, 16 and 16 make 82, and 5 top and 5 bottom padding bring
                 // that to 92. The fixed 110 leaves room for the stack's default spacing between
@@ -192,17 +192,17 @@ namespace ValvoLix.Views
 
                 return cell;
             });
-            // Init is called only after dataTemplate is assigned, so anything in it that reads the
+            // ApplyPickupTemplate is called only after pickupTemplate is assigned, so anything in it that reads the
             // template sees the finished value.
-            Init();
+            ApplyPickupTemplate();
         }
 
         /// <summary>
         /// Pickup and delivery rows show the consignee address, so both lists take this template.
         /// </summary>
-        private void Init()
+        private void ApplyPickupTemplate()
         {
-            PickupList.ItemTemplate = DeliveryList.ItemTemplate = dataTemplate;
+            PickupList.ItemTemplate = DeliveryList.ItemTemplate = pickupTemplate;
         }
     }
 }
