@@ -37,7 +37,7 @@ namespace ValvoLix.Views
 
                 // A horizontal row with a fixed height of 17, so a long value is held to one
                 // line's height instead of growing the card.
-                var stackLayout = new StackLayout()
+                var numberRow = new StackLayout()
                 {
                     Margin = new Thickness(0, 0, 0, 0),
                     Padding = new Thickness(0, 0, 0, 0),
@@ -45,7 +45,7 @@ namespace ValvoLix.Views
                     Orientation = StackOrientation.Horizontal
                 };
 
-                var label = new Label()
+                var numberCaption = new Label()
                 {
                     Text = "Consignmet No: ",
                     FontSize = 13,
@@ -62,13 +62,13 @@ namespace ValvoLix.Views
                 // name does not match, the label stays empty and no error is raised.
                 consignmentNumber.SetBinding(Label.TextProperty, new Binding("consignment_number"));
 
-                stackLayout.Children.Add(label);
-                stackLayout.Children.Add(consignmentNumber);
+                numberRow.Children.Add(numberCaption);
+                numberRow.Children.Add(consignmentNumber);
 
-                mainView.Children.Add(stackLayout);
+                mainView.Children.Add(numberRow);
 
 
-                var stackLayout2 = new StackLayout()
+                var dateRow = new StackLayout()
                 {
                     Margin = new Thickness(0, 0, 0, 0),
                     Padding = new Thickness(0, 0, 0, 0),
@@ -76,7 +76,7 @@ namespace ValvoLix.Views
                     Orientation = StackOrientation.Horizontal
                 };
 
-                var label2 = new Label()
+                var dateCaption = new Label()
                 {
                     Text = "Consignmet Date: ",
                     FontSize = 13,
@@ -93,14 +93,14 @@ namespace ValvoLix.Views
                 // formatting has to happen in the item itself.
                 consignmentDate.SetBinding(Label.TextProperty, new Binding("booking_date"));
 
-                stackLayout2.Children.Add(label2);
-                stackLayout2.Children.Add(consignmentDate);
+                dateRow.Children.Add(dateCaption);
+                dateRow.Children.Add(consignmentDate);
 
-                mainView.Children.Add(stackLayout2);
+                mainView.Children.Add(dateRow);
 
                 // The consignee rows use 12pt text in 16-high rows, one size below the 13pt
                 // consignment rows above.
-                var stackLayout3 = new StackLayout()
+                var consigneeRow = new StackLayout()
                 {
                     Margin = new Thickness(0, 0, 0, 0),
                     Padding = new Thickness(0, 0, 0, 0),
@@ -108,7 +108,7 @@ namespace ValvoLix.Views
                     Orientation = StackOrientation.Horizontal
                 };
 
-                var label3 = new Label()
+                var consigneeCaption = new Label()
                 {
                     Text = "Consignee Name: ",
                     FontSize = 12,
@@ -123,12 +123,12 @@ namespace ValvoLix.Views
                 };
                 consigneeName.SetBinding(Label.TextProperty, new Binding("consignee_name"));
 
-                stackLayout3.Children.Add(label3);
-                stackLayout3.Children.Add(consigneeName);
+                consigneeRow.Children.Add(consigneeCaption);
+                consigneeRow.Children.Add(consigneeName);
 
-                mainView.Children.Add(stackLayout3);
+                mainView.Children.Add(consigneeRow);
 
-                var stackLayout4 = new StackLayout()
+                var addressRow = new StackLayout()
                 {
                     Margin = new Thickness(0, 0, 0, 0),
                     Padding = new Thickness(0, 0, 0, 0),
@@ -136,7 +136,7 @@ namespace ValvoLix.Views
                     Orientation = StackOrientation.Horizontal
                 };
 
-                var label4 = new Label()
+                var addressCaption = new Label()
                 {
                     Text = "Address: ",
                     FontSize = 12,
@@ -152,12 +152,12 @@ namespace ValvoLix.Views
                 // A long address is clipped by the fixed 16 row height rather than wrapped.
                 consigneeAddress.SetBinding(Label.TextProperty, new Binding("consignee_address"));
 
-                stackLayout4.Children.Add(label4);
-                stackLayout4.Children.Add(consigneeAddress);
+                addressRow.Children.Add(addressCaption);
+                addressRow.Children.Add(consigneeAddress);
 
-                mainView.Children.Add(stackLayout4);
+                mainView.Children.Add(addressRow);
 
-                var stackLayout5 = new StackLayout()
+                var statusRow = new StackLayout()
                 {
                     Margin = new Thickness(0, 0, 0, 0),
                     Padding = new Thickness(0, 0, 0, 0),
@@ -165,7 +165,7 @@ namespace ValvoLix.Views
                     Orientation = StackOrientation.Horizontal
                 };
 
-                var label5 = new Label()
+                var statusCaption = new Label()
                 {
                     Text = "Status: ",
                     FontSize = 12,
@@ -173,17 +173,17 @@ namespace ValvoLix.Views
                     TextColor = Color.Black
                 };
 
-                var consignmnentStatus = new Label()
+                var consignmentStatus = new Label()
                 {
                     FontSize = 12,
                     TextColor = Color.Black
                 };
-                consignmnentStatus.SetBinding(Label.TextProperty, new Binding("status"));
+                consignmentStatus.SetBinding(Label.TextProperty, new Binding("status"));
 
-                stackLayout5.Children.Add(label5);
-                stackLayout5.Children.Add(consignmnentStatus);
+                statusRow.Children.Add(statusCaption);
+                statusRow.Children.Add(consignmentStatus);
 
-                mainView.Children.Add(stackLayout5);
+                mainView.Children.Add(statusRow);
 
                 // A Telerik ListViewTemplateCell is used because the Telerik list view takes its
                 // own cell type instead of a Xamarin.Forms ViewCell.
