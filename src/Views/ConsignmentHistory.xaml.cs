@@ -27,8 +27,7 @@ namespace ValvoLix.Views
             {
                 // The binding context is set before InitializeComponent, so bindings built from
                 // the XAML resolve against this view model as soon as they are created.
-                ConsignmentHistoryViewModel objhisVM = new ConsignmentHistoryViewModel();
-                BindingContext = objhisVM;
+                BindingContext = new ConsignmentHistoryViewModel();
 
                 InitializeComponent();
 
