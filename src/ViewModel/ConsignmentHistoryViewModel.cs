@@ -122,13 +122,13 @@ namespace ValvoLix.ViewModel
         /// <summary>
         /// Reads one record list from the service; an empty reply gives an empty list.
         /// </summary>
-        private ObservableCollection<T> GetRecords<T>(string UrlContent)
+        private ObservableCollection<T> GetRecords<T>(string url)
         {
             ObservableCollection<T> records = new ObservableCollection<T>();
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_DBEntry, Constants.Log_Type.Info.ToString(), userid);
             using (ServiceHelper serviceHelper = new ServiceHelper())
             {
-                string jsonResult = serviceHelper.GetWebServiceJsonResponse(UrlContent);
+                string jsonResult = serviceHelper.GetWebServiceJsonResponse(url);
                 if (!string.IsNullOrWhiteSpace(jsonResult))
                 {
                     records = JsonConvert.DeserializeObject<ObservableCollection<T>>(jsonResult) ?? records;
