@@ -411,20 +411,20 @@ namespace ValvoLix.ViewModel
                 airwaybill_no = "";
 
                 //Step 1 :- Filter the original Cnsig dropdown with the selected value 
-                var Cnsiglist = _AllCnsigNoList.Where(x => x.Text == consignment_no).FirstOrDefault();
+                var consignmentEntry = _AllCnsigNoList.Where(x => x.Text == consignment_no).FirstOrDefault();
 
 
                 //Step 2 :- Get its Manifest Number
-                string tmpmanino = Cnsiglist.Value;
+                string consignmentManifestNo = consignmentEntry.Value;
 
                 //Step 3 :- Filter the original Manilist with this man no
-                var Manilist = _AllManifestNoList.Where(x => x.Text == tmpmanino).ToList();
+                var manifestEntries = _AllManifestNoList.Where(x => x.Text == consignmentManifestNo).ToList();
 
-                if (Manilist.Any())
+                if (manifestEntries.Any())
                 {
 
                     //Step 4 :- Add Manifest No to Dropdown
-                    foreach (var item in Manilist)
+                    foreach (var item in manifestEntries)
                     {
                         ManifestNoList.Add(item.Text);
                         // Steps 5 and 6 filter by this value, so this loop must run first.
@@ -570,16 +570,16 @@ namespace ValvoLix.ViewModel
 
                             ObjLogger.Log(LogClassName, Constants.LogKeyWord_DBEntry, Constants.Log_Type.Info.ToString(), userid);
 
-                            ResponseResult objUserPage = ObjSerHelper.SaveData(Constants.Srv_SaveOffload, OffLoadJsonString);
+                            ResponseResult saveResult = ObjSerHelper.SaveData(Constants.Srv_SaveOffload, OffLoadJsonString);
 
                             ObjLogger.Log(LogClassName, Constants.LogKeyWord_DBExit, Constants.Log_Type.Info.ToString(), userid);
 
-                            if (objUserPage != null)
+                            if (saveResult != null)
                             {
                                 Msg = Constants.Msg_Common_Error;
                                 // A code of -1 means failure. Any other code counts as success.
-                                MsgType = objUserPage.code != -1 ? "Success" : "Error";
-                                if (objUserPage.code != -1)
+                                MsgType = saveResult.code != -1 ? "Success" : "Error";
+                                if (saveResult.code != -1)
                                 {
 
                                     Msg = Constants.Msg_Saved_Success;
