@@ -535,20 +535,20 @@ namespace ValvoLix.ViewModel
                                 }
 
                                 string child = JsonConvert.SerializeObject(GridSource, serializeSettings);
-                                ResponseResult chldresult = serviceHelper.SaveData(Constants.Srv_SaveManifestChild, child);
+                                ResponseResult childResult = serviceHelper.SaveData(Constants.Srv_SaveManifestChild, child);
                                 ObjLogger.Log(LogClassName, Constants.LogKeyWord_DBExit, Constants.Log_Type.Info.ToString(), userid);
                                 // Starts as the common error text. Only a child save code of
                                 // exactly 1 counts as saved and replaces it, while MsgType checks
                                 // only for -1.
                                 Msg = Constants.Msg_Common_Error;
-                                MsgType = chldresult.code != -1 ? "Success" : "Error";
-                                if (chldresult.code == 1)
+                                MsgType = childResult.code != -1 ? "Success" : "Error";
+                                if (childResult.code == 1)
                                 {
                                     Msg = Constants.Msg_Saved_Success;
                                     IsSuccess = true;
                                     // This runs inside Task.Run, so navigation is posted to the
                                     // main thread.
-                                    Device.BeginInvokeOnMainThread(updt);
+                                    Device.BeginInvokeOnMainThread(RaiseNavigateToHistory);
                                 }
                             }
                             else
@@ -575,7 +575,7 @@ namespace ValvoLix.ViewModel
         /// <summary>
         /// Wraps NavigateToHistory as an Action for BeginInvokeOnMainThread.
         /// </summary>
-        private async void updt()
+        private async void RaiseNavigateToHistory()
         {
             NavigateToHistory();
         }
