@@ -390,7 +390,7 @@ namespace ValvoLix.ViewModel
                 try
                 {
                     // Duplicates are detected by consignment number only.
-                    var exists = oc.Select(obj => obj).Where(x => x.ConsignmentNumber == consignment_no).FirstOrDefault();
+                    var exists = oc.Where(x => x.ConsignmentNumber == consignment_no).FirstOrDefault();
                     if (exists != null)
                     {
                         await Application.Current.MainPage.DisplayAlert("Info", "Selected consignment is already linked", "OK");
@@ -433,7 +433,7 @@ namespace ValvoLix.ViewModel
                             // The linked number is removed from the picker list so it cannot be
                             // linked twice. The selection is cleared with "" because the setter
                             // ignores null. If the number is not in the list, the selection stays.
-                            var consig = ocSource.Select(obj => obj).Where(x => x == consignment_no).FirstOrDefault();
+                            var consig = ocSource.Where(x => x == consignment_no).FirstOrDefault();
                             if (consig != null)
                             {
                                 ocSource.Remove(consig);
