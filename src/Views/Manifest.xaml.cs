@@ -147,7 +147,7 @@ namespace ValvoLix.Views
                         var txpBox = Ctl as Picker;
                         if (txpBox != null && string.Equals(txpBox.ClassId, cont.ControlId, StringComparison.InvariantCultureIgnoreCase))
                         {
-                            var RawConsg = this.CommonGrid.FindByName<RowDefinition>(cont.RowId);
+                            this.CommonGrid.FindByName<RowDefinition>(cont.RowId);
                             Label lbl = (Label)this.CommonGrid.FindByName(cont.LabelId);
 
                             if (lbl == null)
@@ -199,7 +199,7 @@ namespace ValvoLix.Views
                     {
                         visibleControlID = cont.ControlId;
                         RowVisibleID = cont.RowId;
-                        RowDefinition rw = this.CommonGrid.FindByName<RowDefinition>(RowVisibleID);
+                        this.CommonGrid.FindByName<RowDefinition>(RowVisibleID);
                         Label lbl = (Label)this.CommonGrid.FindByName(cont.LabelId);
                         lbl.TextColor = ValvoLix.Helper.Constants.FocusColor;
                         break;
@@ -243,7 +243,7 @@ namespace ValvoLix.Views
                         // the emptiness test only looks up the row.
                         if (txtControl.Text == null || txtControl.Text == string.Empty)
                         {
-                            RowDefinition rw = this.CommonGrid.FindByName<RowDefinition>(RowVisibleID);
+                            this.CommonGrid.FindByName<RowDefinition>(RowVisibleID);
                         }
                         Label lbl = (Label)this.CommonGrid.FindByName(cont.LabelId);
                         lbl.TextColor = ValvoLix.Helper.Constants.UnFocusColor;
@@ -285,7 +285,7 @@ namespace ValvoLix.Views
                     {
                         visibleControlID = cont.ControlId;
                         RowVisibleID = cont.RowId;
-                        RowDefinition rw = this.CommonGrid.FindByName<RowDefinition>(RowVisibleID);
+                        this.CommonGrid.FindByName<RowDefinition>(RowVisibleID);
                         Label lbl = (Label)this.CommonGrid.FindByName(cont.LabelId);
                         lbl.TextColor = ValvoLix.Helper.Constants.FocusColor;
 
@@ -328,7 +328,7 @@ namespace ValvoLix.Views
                         // is.
                         if (txtControl.SelectedItem == null || txtControl.SelectedItem.ToString() == string.Empty)
                         {
-                            RowDefinition rw = this.CommonGrid.FindByName<RowDefinition>(RowVisibleID);
+                            this.CommonGrid.FindByName<RowDefinition>(RowVisibleID);
                         }
                         Label lbl = (Label)this.CommonGrid.FindByName(cont.LabelId);
                         lbl.TextColor = ValvoLix.Helper.Constants.UnFocusColor;
@@ -452,7 +452,7 @@ namespace ValvoLix.Views
                         }
                         // Removal comes after the totals loop because changing the collection
                         // while the foreach is running over it would throw.
-                        ds.Remove((ConsigGrid)Selectitem);
+                        ds.Remove(obConsig);
                         // Reassigning the source keeps the grid pointing at the edited collection.
                         grdData.ItemsSource = ds;
 
