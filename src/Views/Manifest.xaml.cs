@@ -191,11 +191,11 @@ namespace ValvoLix.Views
                 foreach (ValvoLix.Helper.SetVisiblity cont in LstTextboxId)
                 {
 
-                    string old = ((Element)txtControl).ClassId.ToString();
+                    string classId = txtControl.ClassId.ToString();
                     // A match is found through the sender's ClassId, so every entry wired to this
                     // handler needs a ClassId that is listed in LstTextboxId. If a ClassId has no
                     // listed entry, no label is recoloured.
-                    if (txtControl != null && string.Equals(old, cont.ControlId, StringComparison.InvariantCultureIgnoreCase))
+                    if (txtControl != null && string.Equals(classId, cont.ControlId, StringComparison.InvariantCultureIgnoreCase))
                     {
                         visibleControlID = cont.ControlId;
                         RowVisibleID = cont.RowId;
@@ -232,9 +232,9 @@ namespace ValvoLix.Views
 
                 foreach (ValvoLix.Helper.SetVisiblity cont in LstTextboxId)
                 {
-                    string old = ((Element)txtControl).ClassId.ToString();
+                    string classId = txtControl.ClassId.ToString();
 
-                    if (txtControl != null && string.Equals(old, cont.ControlId, StringComparison.InvariantCultureIgnoreCase))
+                    if (txtControl != null && string.Equals(classId, cont.ControlId, StringComparison.InvariantCultureIgnoreCase))
                     {
                         visibleControlID = cont.ControlId;
                         RowVisibleID = cont.RowId;
@@ -280,8 +280,8 @@ namespace ValvoLix.Views
                 foreach (ValvoLix.Helper.SetVisiblity cont in LstPickerId)
                 {
 
-                    string old = ((Element)txtControl).ClassId.ToString();
-                    if (txtControl != null && string.Equals(old, cont.ControlId, StringComparison.InvariantCultureIgnoreCase))
+                    string classId = txtControl.ClassId.ToString();
+                    if (txtControl != null && string.Equals(classId, cont.ControlId, StringComparison.InvariantCultureIgnoreCase))
                     {
                         visibleControlID = cont.ControlId;
                         RowVisibleID = cont.RowId;
@@ -317,9 +317,9 @@ namespace ValvoLix.Views
 
                 foreach (ValvoLix.Helper.SetVisiblity cont in LstPickerId)
                 {
-                    string old = ((Element)txtControl).ClassId.ToString();
+                    string classId = txtControl.ClassId.ToString();
 
-                    if (txtControl != null && string.Equals(old, cont.ControlId, StringComparison.InvariantCultureIgnoreCase))
+                    if (txtControl != null && string.Equals(classId, cont.ControlId, StringComparison.InvariantCultureIgnoreCase))
                     {
                         visibleControlID = cont.ControlId;
                         RowVisibleID = cont.RowId;
