@@ -167,7 +167,6 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                string labelId = string.Empty;
                 string rowId = string.Empty;
                 var t = sender as Telerik.XamarinForms.Input.RadEntry;
                 string strText = t.Text;
@@ -181,7 +180,6 @@ namespace ValvoLix.Views
                     string stControlId = t.ClassId.ToString();
                     if (t != null && string.Equals(stControlId, TexboxId.ControlId, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        labelId = TexboxId.ControlId;
                         rowId = TexboxId.RowId;
                         RowDefinition Row = CommonGrid.FindByName<RowDefinition>(rowId);
                         if (Row != null)
@@ -214,7 +212,6 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                string labelId = string.Empty;
                 string rowId = string.Empty;
                 var t = sender as Telerik.XamarinForms.Input.RadEntry;
                 string strText = t.Text;
@@ -227,7 +224,6 @@ namespace ValvoLix.Views
                     string stControlId = t.ClassId.ToString();
                     if (t != null && string.Equals(stControlId, TexboxId.ControlId, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        labelId = TexboxId.ControlId;
                         rowId = TexboxId.RowId;
                         // The caption row collapses only when the entry is left empty; typed
                         // remarks keep the caption visible above the text.
@@ -264,7 +260,6 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                string labelId = string.Empty;
                 string rowId = string.Empty;
                 var t = sender as Picker;
                 if (LstPickerId.Count <= 0)
@@ -276,7 +271,6 @@ namespace ValvoLix.Views
                     string stControlId = t.ClassId.ToString();
                     if (t != null && string.Equals(stControlId, TexboxId.ControlId, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        labelId = TexboxId.ControlId;
                         rowId = TexboxId.RowId;
                         RowDefinition Row = CommonGrid.FindByName<RowDefinition>(rowId);
                         if (Row != null)
@@ -309,7 +303,6 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                string labelId = string.Empty;
                 string rowId = string.Empty;
                 var t = sender as Picker;
                 if (LstPickerId.Count <= 0)
@@ -321,7 +314,6 @@ namespace ValvoLix.Views
                     string stControlId = t.ClassId.ToString();
                     if (t != null && string.Equals(stControlId, TexboxId.ControlId, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        labelId = TexboxId.ControlId;
                         rowId = TexboxId.RowId;
                         // A picker left without a selection hides its caption again; one with a
                         // value keeps the caption showing.
