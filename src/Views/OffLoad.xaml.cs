@@ -266,12 +266,12 @@ namespace ValvoLix.Views
                 {
                     LoadControlsList();
                 }
-                foreach (SetVisiblity TexboxId in LstPickerId)
+                foreach (SetVisiblity pickerId in LstPickerId)
                 {
                     string stControlId = t.ClassId.ToString();
-                    if (t != null && string.Equals(stControlId, TexboxId.ControlId, StringComparison.InvariantCultureIgnoreCase))
+                    if (t != null && string.Equals(stControlId, pickerId.ControlId, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        rowId = TexboxId.RowId;
+                        rowId = pickerId.RowId;
                         RowDefinition Row = CommonGrid.FindByName<RowDefinition>(rowId);
                         if (Row != null)
                         {
@@ -280,7 +280,7 @@ namespace ValvoLix.Views
                             Row.Height = new GridLength(37, GridUnitType.Absolute);
                         }
 
-                        Label lbl = (Label)CommonGrid.FindByName(TexboxId.LabelId);
+                        Label lbl = (Label)CommonGrid.FindByName(pickerId.LabelId);
                         lbl.TextColor = Constants.FocusColor;
                         break;
                     }
@@ -309,12 +309,12 @@ namespace ValvoLix.Views
                 {
                     LoadControlsList();
                 }
-                foreach (SetVisiblity TexboxId in LstPickerId)
+                foreach (SetVisiblity pickerId in LstPickerId)
                 {
                     string stControlId = t.ClassId.ToString();
-                    if (t != null && string.Equals(stControlId, TexboxId.ControlId, StringComparison.InvariantCultureIgnoreCase))
+                    if (t != null && string.Equals(stControlId, pickerId.ControlId, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        rowId = TexboxId.RowId;
+                        rowId = pickerId.RowId;
                         // A picker left without a selection hides its caption again; one with a
                         // value keeps the caption showing.
                         if ((t.SelectedItem == null) || t.SelectedItem.ToString() == string.Empty)
@@ -325,7 +325,7 @@ namespace ValvoLix.Views
                                 Row.Height = new GridLength(0, GridUnitType.Absolute);
                             }
                         }
-                        Label lbl = (Label)CommonGrid.FindByName(TexboxId.LabelId);
+                        Label lbl = (Label)CommonGrid.FindByName(pickerId.LabelId);
                         lbl.TextColor = Constants.UnFocusColor;
                         break;
                     }
