@@ -390,7 +390,7 @@ namespace ValvoLix.ViewModel
                 try
                 {
                     // Duplicates are detected by consignment number only.
-                    var exists = oc.Select(obj => obj).Where(x => x.ConsignmentNumber == consignment_no).FirstOrDefault();
+                    var exists = oc.Where(x => x.ConsignmentNumber == consignment_no).FirstOrDefault();
                     if (exists != null)
                     {
                         await Application.Current.MainPage.DisplayAlert("Info", "Selected consignment is already linked", "OK");
@@ -433,7 +433,7 @@ namespace ValvoLix.ViewModel
                             // The linked number is removed from the picker list so it cannot be
                             // linked twice. The selection is cleared with "" because the setter
                             // ignores null. If the number is not in the list, the selection stays.
-                            var consig = ocSource.Select(obj => obj).Where(x => x == consignment_no).FirstOrDefault();
+                            var consig = ocSource.Where(x => x == consignment_no).FirstOrDefault();
                             if (consig != null)
                             {
                                 ocSource.Remove(consig);
@@ -535,20 +535,20 @@ namespace ValvoLix.ViewModel
                                 }
 
                                 string child = JsonConvert.SerializeObject(GridSource, serializeSettings);
-                                ResponseResult chldresult = serviceHelper.SaveData(Constants.Srv_SaveManifestChild, child);
+                                ResponseResult childResult = serviceHelper.SaveData(Constants.Srv_SaveManifestChild, child);
                                 ObjLogger.Log(LogClassName, Constants.LogKeyWord_DBExit, Constants.Log_Type.Info.ToString(), userid);
                                 // Starts as the common error text. Only a child save code of
                                 // exactly 1 counts as saved and replaces it, while MsgType checks
                                 // only for -1.
                                 Msg = Constants.Msg_Common_Error;
-                                MsgType = chldresult.code != -1 ? "Success" : "Error";
-                                if (chldresult.code == 1)
+                                MsgType = childResult.code != -1 ? "Success" : "Error";
+                                if (childResult.code == 1)
                                 {
                                     Msg = Constants.Msg_Saved_Success;
                                     IsSuccess = true;
                                     // This runs inside Task.Run, so navigation is posted to the
                                     // main thread.
-                                    Device.BeginInvokeOnMainThread(updt);
+                                    Device.BeginInvokeOnMainThread(RaiseNavigateToHistory);
                                 }
                             }
                             else
@@ -575,7 +575,7 @@ namespace ValvoLix.ViewModel
         /// <summary>
         /// Wraps NavigateToHistory as an Action for BeginInvokeOnMainThread.
         /// </summary>
-        private async void updt()
+        private async void RaiseNavigateToHistory()
         {
             NavigateToHistory();
         }

@@ -167,7 +167,6 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                string labelId = string.Empty;
                 string rowId = string.Empty;
                 var t = sender as Telerik.XamarinForms.Input.RadEntry;
                 string strText = t.Text;
@@ -181,7 +180,6 @@ namespace ValvoLix.Views
                     string stControlId = t.ClassId.ToString();
                     if (t != null && string.Equals(stControlId, TexboxId.ControlId, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        labelId = TexboxId.ControlId;
                         rowId = TexboxId.RowId;
                         RowDefinition Row = CommonGrid.FindByName<RowDefinition>(rowId);
                         if (Row != null)
@@ -214,7 +212,6 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                string labelId = string.Empty;
                 string rowId = string.Empty;
                 var t = sender as Telerik.XamarinForms.Input.RadEntry;
                 string strText = t.Text;
@@ -227,7 +224,6 @@ namespace ValvoLix.Views
                     string stControlId = t.ClassId.ToString();
                     if (t != null && string.Equals(stControlId, TexboxId.ControlId, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        labelId = TexboxId.ControlId;
                         rowId = TexboxId.RowId;
                         // The caption row collapses only when the entry is left empty; typed
                         // remarks keep the caption visible above the text.
@@ -264,20 +260,18 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                string labelId = string.Empty;
                 string rowId = string.Empty;
                 var t = sender as Picker;
                 if (LstPickerId.Count <= 0)
                 {
                     LoadControlsList();
                 }
-                foreach (SetVisiblity TexboxId in LstPickerId)
+                foreach (SetVisiblity pickerId in LstPickerId)
                 {
                     string stControlId = t.ClassId.ToString();
-                    if (t != null && string.Equals(stControlId, TexboxId.ControlId, StringComparison.InvariantCultureIgnoreCase))
+                    if (t != null && string.Equals(stControlId, pickerId.ControlId, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        labelId = TexboxId.ControlId;
-                        rowId = TexboxId.RowId;
+                        rowId = pickerId.RowId;
                         RowDefinition Row = CommonGrid.FindByName<RowDefinition>(rowId);
                         if (Row != null)
                         {
@@ -286,7 +280,7 @@ namespace ValvoLix.Views
                             Row.Height = new GridLength(37, GridUnitType.Absolute);
                         }
 
-                        Label lbl = (Label)CommonGrid.FindByName(TexboxId.LabelId);
+                        Label lbl = (Label)CommonGrid.FindByName(pickerId.LabelId);
                         lbl.TextColor = Constants.FocusColor;
                         break;
                     }
@@ -309,20 +303,18 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                string labelId = string.Empty;
                 string rowId = string.Empty;
                 var t = sender as Picker;
                 if (LstPickerId.Count <= 0)
                 {
                     LoadControlsList();
                 }
-                foreach (SetVisiblity TexboxId in LstPickerId)
+                foreach (SetVisiblity pickerId in LstPickerId)
                 {
                     string stControlId = t.ClassId.ToString();
-                    if (t != null && string.Equals(stControlId, TexboxId.ControlId, StringComparison.InvariantCultureIgnoreCase))
+                    if (t != null && string.Equals(stControlId, pickerId.ControlId, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        labelId = TexboxId.ControlId;
-                        rowId = TexboxId.RowId;
+                        rowId = pickerId.RowId;
                         // A picker left without a selection hides its caption again; one with a
                         // value keeps the caption showing.
                         if ((t.SelectedItem == null) || t.SelectedItem.ToString() == string.Empty)
@@ -333,7 +325,7 @@ namespace ValvoLix.Views
                                 Row.Height = new GridLength(0, GridUnitType.Absolute);
                             }
                         }
-                        Label lbl = (Label)CommonGrid.FindByName(TexboxId.LabelId);
+                        Label lbl = (Label)CommonGrid.FindByName(pickerId.LabelId);
                         lbl.TextColor = Constants.UnFocusColor;
                         break;
                     }
