@@ -1358,15 +1358,15 @@ namespace ValvoLix.ViewModel
                                         }
                                     }
                                     // GridSource may be null here, and is then sent as JSON null.
-                                    var jsonString1 = JsonConvert.SerializeObject(GridSource, Settings);
-                                    var jsonResponse1 = objServiceHelper.SaveData(Constants.Srv_SaveConsignmentChild, jsonString1);
+                                    var childJsonString = JsonConvert.SerializeObject(GridSource, Settings);
+                                    var childResponse = objServiceHelper.SaveData(Constants.Srv_SaveConsignmentChild, childJsonString);
                                     ObjLogger.Log(LogClassName, Constants.LogKeyWord_DBExit, Constants.Log_Type.Info.ToString(), userid);
                                     // MsgType reports the child save, while Msg keeps the header
                                     // message. Full success, navigation and reset need child code
                                     // 1.
-                                    MsgType = jsonResponse1.code != -1 ? "Success" : "Error";
+                                    MsgType = childResponse.code != -1 ? "Success" : "Error";
 
-                                    if (jsonResponse1.code == 1)
+                                    if (childResponse.code == 1)
                                     {
                                         Msg = jsonResponse.responsetxt + " " + Msg;
                                         IsSuccess = true;
@@ -1625,13 +1625,13 @@ namespace ValvoLix.ViewModel
             {
                 using (var objServiceHelper = new ServiceHelper())
                 {
-                    string jsonResponse1 = objServiceHelper.GetWebServiceJsonResponse(Constants.Srv_GetConsignmentRecChildDetails + consignmentid);
-                    if (!string.IsNullOrWhiteSpace(jsonResponse1))
+                    string jsonResponse = objServiceHelper.GetWebServiceJsonResponse(Constants.Srv_GetConsignmentRecChildDetails + consignmentid);
+                    if (!string.IsNullOrWhiteSpace(jsonResponse))
                     {
-                        ObservableCollection<VolumetricGridSelection> objSourceTemp1 = JsonConvert.DeserializeObject<ObservableCollection<VolumetricGridSelection>>(jsonResponse1);
-                        if (objSourceTemp1 != null)
+                        ObservableCollection<VolumetricGridSelection> parcelRows = JsonConvert.DeserializeObject<ObservableCollection<VolumetricGridSelection>>(jsonResponse);
+                        if (parcelRows != null)
                         {
-                            GridSource = objSourceTemp1;
+                            GridSource = parcelRows;
                         }
 
                     }
