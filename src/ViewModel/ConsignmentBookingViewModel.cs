@@ -1005,19 +1005,19 @@ namespace ValvoLix.ViewModel
                     ObjLogger.Log(LogClassName, Constants.LogKeyWord_DBExit, Constants.Log_Type.Debug.ToString(), userid);
                     if (!string.IsNullOrWhiteSpace(jsonResponse))
                     {
-                        List<SelectListItem> lstModeofTransport = JsonConvert.DeserializeObject<List<SelectListItem>>(jsonResponse);
-                        List<String> vehicleslst = new List<string>();
+                        List<SelectListItem> items = JsonConvert.DeserializeObject<List<SelectListItem>>(jsonResponse);
+                        List<String> itemTexts = new List<string>();
                         ObservableCollection<string> oListNos = new ObservableCollection<string>();
-                        foreach (SelectListItem data in lstModeofTransport)
+                        foreach (SelectListItem data in items)
                         {
-                            vehicleslst.Add(data.Text);
+                            itemTexts.Add(data.Text);
                         }
                         switch (ObjectNm)
                         {
                             // Carrier numbers are kept as text only; no ids are looked up for
                             // them.
                             case "CarrierNo":
-                                foreach (SelectListItem data in lstModeofTransport)
+                                foreach (SelectListItem data in items)
                                 {
                                     oListNos.Add(data.Text);
                                 }
@@ -1025,45 +1025,45 @@ namespace ValvoLix.ViewModel
 
                                 break;
                             case "OriginCode":
-                                OriginCodeList = lstModeofTransport;
+                                OriginCodeList = items;
                                 break;
                             case "DestinationCode":
-                                DestinationCodeList = lstModeofTransport;
+                                DestinationCodeList = items;
                                 break;
                             //---------ModeOfTransport------------------
                             case "ModeOfTransport":
-                                ModeOfTransportList = vehicleslst;
-                                ModeOfTransportItemSource = lstModeofTransport;
+                                ModeOfTransportList = itemTexts;
+                                ModeOfTransportItemSource = items;
                                 break;
                             case "ModeOfPayment":
-                                ModeOfPaymentList = vehicleslst;
-                                ModeOfPaymentItemSource = lstModeofTransport;
+                                ModeOfPaymentList = itemTexts;
+                                ModeOfPaymentItemSource = items;
                                 break;
                             case "ModeOfPackage":
-                                ModeOfPackageList = vehicleslst;
-                                ModeOfPackageItemSource = lstModeofTransport;
+                                ModeOfPackageList = itemTexts;
+                                ModeOfPackageItemSource = items;
                                 break;
                             case "Origin":
-                                OriginList = vehicleslst;
-                                OriginItemSource = lstModeofTransport;
+                                OriginList = itemTexts;
+                                OriginItemSource = items;
                                 break;
                             case "Destination":
-                                DestinationList = vehicleslst;
-                                DestinationItemSource = lstModeofTransport;
+                                DestinationList = itemTexts;
+                                DestinationItemSource = items;
                                 break;
                             case "Consignors":
-                                ConsignorList = vehicleslst;
+                                ConsignorList = itemTexts;
                                 // The consignor and consignee pickers share one list of names.
-                                ConsigneeList = vehicleslst;
-                                ConsignorItemSource = lstModeofTransport;
+                                ConsigneeList = itemTexts;
+                                ConsignorItemSource = items;
                                 break;
                             case "ConsoleDirect":
-                                ConsoleDirectList = vehicleslst;
-                                ConsoleDirectListItemSource = lstModeofTransport;
+                                ConsoleDirectList = itemTexts;
+                                ConsoleDirectListItemSource = items;
                                 break;
                             case "CarrierName":
-                                CarrierNameList = vehicleslst;
-                                CarrierNameItemSource = lstModeofTransport;
+                                CarrierNameList = itemTexts;
+                                CarrierNameItemSource = items;
                                 break;
                             default:
                                 break;
