@@ -1212,7 +1212,7 @@ namespace ValvoLix.ViewModel
             try
             {
                 //---------no of pieces of child validation-----------
-                if (ValidateNoofPiecesAsync())
+                if (ValidateNoofPieces())
                 {
                     using (Acr.UserDialogs.UserDialogs.Instance.Loading("Loading...", null, null, true, MaskType.Black))
                     {
@@ -1647,23 +1647,23 @@ namespace ValvoLix.ViewModel
         #endregion
 
         //---------no of pieces validation----------
-        public bool ValidateNoofPiecesAsync()
+        public bool ValidateNoofPieces()
         {
             // Runs synchronously. Non-volumetric bookings always pass. Volumetric ones need a
             // parcel grid whose NoofPieces sum equals no_of_pieces: rows of 2 and 3 pass for "5"
             // and fail for "6". An empty grid passes only for "0", and a null grid never passes.
             // no_of_pieces must parse as an int, or the exception reaches the caller's catch.
-            int nlength = 0;
+            int totalpieces = 0;
             if (is_volumetric == "Yes")
             {
                 if (GridSource != null)
                 {
                     foreach (VolumetricGridSelection data in GridSource)
                     {
-                        nlength += int.Parse(data.NoofPieces.ToString());
+                        totalpieces += int.Parse(data.NoofPieces.ToString());
                     }
 
-                    if (int.Parse(no_of_pieces) != nlength)
+                    if (int.Parse(no_of_pieces) != totalpieces)
                     {
                         return false;
                     }
