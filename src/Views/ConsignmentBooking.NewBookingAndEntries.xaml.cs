@@ -295,20 +295,20 @@ namespace ValvoLix.Views
                 {
                     // An empty field counts as 0. A non-numeric entry throws, and the handler logs
                     // it and skips the rate and amount updates.
-                    decimal? aa = !string.IsNullOrEmpty(ActualWt.Text) ? Convert.ToDecimal(ActualWt.Text) : 0;
-                    decimal? bb = !string.IsNullOrEmpty(Chrgweight.Text) ? Convert.ToDecimal(Chrgweight.Text) : 0;
+                    decimal? actualWeight = !string.IsNullOrEmpty(ActualWt.Text) ? Convert.ToDecimal(ActualWt.Text) : 0;
+                    decimal? chargeableWeight = !string.IsNullOrEmpty(Chrgweight.Text) ? Convert.ToDecimal(Chrgweight.Text) : 0;
                     // Total weight is the larger of actual and chargeable weight. For example,
                     // actual 30 and chargeable 42 gives 42. When both are equal the chargeable
                     // value is used. When both are 0, TotalWt keeps its previous text.
-                    if (aa > 0 || bb > 0)
+                    if (actualWeight > 0 || chargeableWeight > 0)
                     {
-                        if (aa > bb)
+                        if (actualWeight > chargeableWeight)
                         {
-                            TotalWt.Text = aa.ToString();
+                            TotalWt.Text = actualWeight.ToString();
                         }
                         else
                         {
-                            TotalWt.Text = bb.ToString();
+                            TotalWt.Text = chargeableWeight.ToString();
                         }
                     }
                     // This runs after TotalWt is set, because the rate slab is chosen from
@@ -332,7 +332,7 @@ namespace ValvoLix.Views
 
         public void getbasicratebyweight()
         {
-            int basic1 = 1;
+            int defaultRate = 1;
 
             try
             {
@@ -344,14 +344,14 @@ namespace ValvoLix.Views
                     // The rate is reset to 1 before the weight check. An empty or zero total
                     // weight therefore leaves basic_rate at 1, while Rate.Text and BasicratefromDB
                     // keep their earlier values.
-                    vm.basic_rate = basic1;
-                    double totalweight1 = 0;
+                    vm.basic_rate = defaultRate;
+                    double totalWeight = 0;
                     if (vm.total_weight != null && vm.total_weight != "")
-                        totalweight1 = Convert.ToDouble(vm.total_weight);
+                        totalWeight = Convert.ToDouble(vm.total_weight);
 
-                    if (totalweight1 > 0)
+                    if (totalWeight > 0)
                     {
-                        decimal? basic = basic1;
+                        decimal? basic = defaultRate;
                         // With no tariff rows the rate stays at 1, but it is still written to
                         // Rate.Text and BasicratefromDB.
                         if (vm.DirectTarrifData != null && vm.DirectTarrifData.Count > 0)
@@ -359,23 +359,23 @@ namespace ValvoLix.Views
                             // Each slab includes its upper bound. For example, 45 kg uses n, 45.5
                             // kg and 100 kg use C_45, 120 kg uses C_100, 500 kg uses C_250, and
                             // 501 kg uses C_500. Only the first tariff row is read.
-                            if (totalweight1 <= 45)
+                            if (totalWeight <= 45)
                             {
                                 basic = vm.DirectTarrifData[0].n;
                             }
-                            else if (totalweight1 <= 100)
+                            else if (totalWeight <= 100)
                             {
                                 basic = vm.DirectTarrifData[0].C_45;
                             }
-                            else if (totalweight1 <= 250)
+                            else if (totalWeight <= 250)
                             {
                                 basic = vm.DirectTarrifData[0].C_100;
                             }
-                            else if (totalweight1 <= 500)
+                            else if (totalWeight <= 500)
                             {
                                 basic = vm.DirectTarrifData[0].C_250;
                             }
-                            else if (totalweight1 > 500)
+                            else if (totalWeight > 500)
                             {
                                 basic = vm.DirectTarrifData[0].C_500;
                             }
@@ -385,7 +385,7 @@ namespace ValvoLix.Views
                         // never prices the consignment at nothing. For example, 180 kg with C_100
                         // = 0 gives a rate of 1. A null tariff value is not caught by this test
                         // and passes through as null.
-                        basic = basic <= 0 ? basic1 : basic;
+                        basic = basic <= 0 ? defaultRate : basic;
                         Rate.Text = basic.ToString();
                         // This value is the floor that the Rate unfocus handler warns against when
                         // a lower rate is typed.
