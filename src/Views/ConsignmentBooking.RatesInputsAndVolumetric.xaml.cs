@@ -203,7 +203,6 @@ namespace ValvoLix.Views
                 if (ctrlName == "Modeofpayment")
                 {
                     ConsignmentBookingViewModel vm = this.BindingContext as ConsignmentBookingViewModel;
-                    var brate1 = vm.BasicratefromDB;
                     // Leaving the payment mode puts back the rate last fetched from the service,
                     // discarding any other value held in basic_rate.
                     vm.basic_rate = vm.BasicratefromDB;
@@ -276,7 +275,6 @@ namespace ValvoLix.Views
             {
                 if (Entry.Text.Length > MaxLength)
                 {
-                    var value = Entry.Text;
                     // The handler is detached while restoring the old text so the assignment does
                     // not re-enter the same handler. It is reattached right after so later typing
                     // is still checked.
