@@ -1005,19 +1005,19 @@ namespace ValvoLix.ViewModel
                     ObjLogger.Log(LogClassName, Constants.LogKeyWord_DBExit, Constants.Log_Type.Debug.ToString(), userid);
                     if (!string.IsNullOrWhiteSpace(jsonResponse))
                     {
-                        List<SelectListItem> lstModeofTransport = JsonConvert.DeserializeObject<List<SelectListItem>>(jsonResponse);
-                        List<String> vehicleslst = new List<string>();
+                        List<SelectListItem> items = JsonConvert.DeserializeObject<List<SelectListItem>>(jsonResponse);
+                        List<String> itemTexts = new List<string>();
                         ObservableCollection<string> oListNos = new ObservableCollection<string>();
-                        foreach (SelectListItem data in lstModeofTransport)
+                        foreach (SelectListItem data in items)
                         {
-                            vehicleslst.Add(data.Text);
+                            itemTexts.Add(data.Text);
                         }
                         switch (ObjectNm)
                         {
                             // Carrier numbers are kept as text only; no ids are looked up for
                             // them.
                             case "CarrierNo":
-                                foreach (SelectListItem data in lstModeofTransport)
+                                foreach (SelectListItem data in items)
                                 {
                                     oListNos.Add(data.Text);
                                 }
@@ -1025,45 +1025,45 @@ namespace ValvoLix.ViewModel
 
                                 break;
                             case "OriginCode":
-                                OriginCodeList = lstModeofTransport;
+                                OriginCodeList = items;
                                 break;
                             case "DestinationCode":
-                                DestinationCodeList = lstModeofTransport;
+                                DestinationCodeList = items;
                                 break;
                             //---------ModeOfTransport------------------
                             case "ModeOfTransport":
-                                ModeOfTransportList = vehicleslst;
-                                ModeOfTransportItemSource = lstModeofTransport;
+                                ModeOfTransportList = itemTexts;
+                                ModeOfTransportItemSource = items;
                                 break;
                             case "ModeOfPayment":
-                                ModeOfPaymentList = vehicleslst;
-                                ModeOfPaymentItemSource = lstModeofTransport;
+                                ModeOfPaymentList = itemTexts;
+                                ModeOfPaymentItemSource = items;
                                 break;
                             case "ModeOfPackage":
-                                ModeOfPackageList = vehicleslst;
-                                ModeOfPackageItemSource = lstModeofTransport;
+                                ModeOfPackageList = itemTexts;
+                                ModeOfPackageItemSource = items;
                                 break;
                             case "Origin":
-                                OriginList = vehicleslst;
-                                OriginItemSource = lstModeofTransport;
+                                OriginList = itemTexts;
+                                OriginItemSource = items;
                                 break;
                             case "Destination":
-                                DestinationList = vehicleslst;
-                                DestinationItemSource = lstModeofTransport;
+                                DestinationList = itemTexts;
+                                DestinationItemSource = items;
                                 break;
                             case "Consignors":
-                                ConsignorList = vehicleslst;
+                                ConsignorList = itemTexts;
                                 // The consignor and consignee pickers share one list of names.
-                                ConsigneeList = vehicleslst;
-                                ConsignorItemSource = lstModeofTransport;
+                                ConsigneeList = itemTexts;
+                                ConsignorItemSource = items;
                                 break;
                             case "ConsoleDirect":
-                                ConsoleDirectList = vehicleslst;
-                                ConsoleDirectListItemSource = lstModeofTransport;
+                                ConsoleDirectList = itemTexts;
+                                ConsoleDirectListItemSource = items;
                                 break;
                             case "CarrierName":
-                                CarrierNameList = vehicleslst;
-                                CarrierNameItemSource = lstModeofTransport;
+                                CarrierNameList = itemTexts;
+                                CarrierNameItemSource = items;
                                 break;
                             default:
                                 break;
@@ -1212,7 +1212,7 @@ namespace ValvoLix.ViewModel
             try
             {
                 //---------no of pieces of child validation-----------
-                if (ValidateNoofPiecesAsync())
+                if (ValidateNoofPieces())
                 {
                     using (Acr.UserDialogs.UserDialogs.Instance.Loading("Loading...", null, null, true, MaskType.Black))
                     {
@@ -1358,15 +1358,15 @@ namespace ValvoLix.ViewModel
                                         }
                                     }
                                     // GridSource may be null here, and is then sent as JSON null.
-                                    var jsonString1 = JsonConvert.SerializeObject(GridSource, Settings);
-                                    var jsonResponse1 = objServiceHelper.SaveData(Constants.Srv_SaveConsignmentChild, jsonString1);
+                                    var childJsonString = JsonConvert.SerializeObject(GridSource, Settings);
+                                    var childResponse = objServiceHelper.SaveData(Constants.Srv_SaveConsignmentChild, childJsonString);
                                     ObjLogger.Log(LogClassName, Constants.LogKeyWord_DBExit, Constants.Log_Type.Info.ToString(), userid);
                                     // MsgType reports the child save, while Msg keeps the header
                                     // message. Full success, navigation and reset need child code
                                     // 1.
-                                    MsgType = jsonResponse1.code != -1 ? "Success" : "Error";
+                                    MsgType = childResponse.code != -1 ? "Success" : "Error";
 
-                                    if (jsonResponse1.code == 1)
+                                    if (childResponse.code == 1)
                                     {
                                         Msg = jsonResponse.responsetxt + " " + Msg;
                                         IsSuccess = true;
@@ -1625,13 +1625,13 @@ namespace ValvoLix.ViewModel
             {
                 using (var objServiceHelper = new ServiceHelper())
                 {
-                    string jsonResponse1 = objServiceHelper.GetWebServiceJsonResponse(Constants.Srv_GetConsignmentRecChildDetails + consignmentid);
-                    if (!string.IsNullOrWhiteSpace(jsonResponse1))
+                    string jsonResponse = objServiceHelper.GetWebServiceJsonResponse(Constants.Srv_GetConsignmentRecChildDetails + consignmentid);
+                    if (!string.IsNullOrWhiteSpace(jsonResponse))
                     {
-                        ObservableCollection<VolumetricGridSelection> objSourceTemp1 = JsonConvert.DeserializeObject<ObservableCollection<VolumetricGridSelection>>(jsonResponse1);
-                        if (objSourceTemp1 != null)
+                        ObservableCollection<VolumetricGridSelection> parcelRows = JsonConvert.DeserializeObject<ObservableCollection<VolumetricGridSelection>>(jsonResponse);
+                        if (parcelRows != null)
                         {
-                            GridSource = objSourceTemp1;
+                            GridSource = parcelRows;
                         }
 
                     }
@@ -1647,23 +1647,23 @@ namespace ValvoLix.ViewModel
         #endregion
 
         //---------no of pieces validation----------
-        public bool ValidateNoofPiecesAsync()
+        public bool ValidateNoofPieces()
         {
             // Runs synchronously. Non-volumetric bookings always pass. Volumetric ones need a
             // parcel grid whose NoofPieces sum equals no_of_pieces: rows of 2 and 3 pass for "5"
             // and fail for "6". An empty grid passes only for "0", and a null grid never passes.
             // no_of_pieces must parse as an int, or the exception reaches the caller's catch.
-            int nlength = 0;
+            int totalpieces = 0;
             if (is_volumetric == "Yes")
             {
                 if (GridSource != null)
                 {
                     foreach (VolumetricGridSelection data in GridSource)
                     {
-                        nlength += int.Parse(data.NoofPieces.ToString());
+                        totalpieces += int.Parse(data.NoofPieces.ToString());
                     }
 
-                    if (int.Parse(no_of_pieces) != nlength)
+                    if (int.Parse(no_of_pieces) != totalpieces)
                     {
                         return false;
                     }
