@@ -149,10 +149,8 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                var lblName = string.Empty;
-                var entryName = string.Empty;
-                var pckName = sender as Xamarin.Forms.Picker;
-                ((Label)CommonGrid.FindByName("lbl" + pckName.ClassId)).TextColor = Constants.FocusColor;
+                var picker = sender as Xamarin.Forms.Picker;
+                ((Label)CommonGrid.FindByName("lbl" + picker.ClassId)).TextColor = Constants.FocusColor;
             }
             catch(Exception ex)
             {
@@ -165,11 +163,9 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                var lblName = string.Empty;
-                var entryName = string.Empty;
-                var pckName = sender as Xamarin.Forms.Picker;
-                string name = pckName.ClassId;
-                ((Label)CommonGrid.FindByName("lbl" + pckName.ClassId)).TextColor = Constants.UnFocusColor;
+                var picker = sender as Xamarin.Forms.Picker;
+                string name = picker.ClassId;
+                ((Label)CommonGrid.FindByName("lbl" + picker.ClassId)).TextColor = Constants.UnFocusColor;
                 // Leaving the agent or carrier picker reloads the tariff. This refreshes rate,
                 // charges, origin and destination from the latest selection.
                 if (name == "AgentName" || name == "CarrierNo")
@@ -233,11 +229,8 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                var lblName = string.Empty;
-                var entryName = string.Empty;
-                var txtName = sender as Telerik.XamarinForms.Input.RadEntry;
-                var value = txtName.Text;
-                ((Label)CommonGrid.FindByName("lbl" + txtName.ClassId)).TextColor = Constants.FocusColor;
+                var entry = sender as Telerik.XamarinForms.Input.RadEntry;
+                ((Label)CommonGrid.FindByName("lbl" + entry.ClassId)).TextColor = Constants.FocusColor;
             }
             catch (Exception ex)
             {
@@ -276,10 +269,8 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                var lblName = string.Empty;
-                var entryName = string.Empty;
-                var editorName = sender as Editor;
-                ((Label)CommonGrid.FindByName("lbl" + editorName.ClassId)).TextColor = Constants.FocusColor;
+                var editor = sender as Editor;
+                ((Label)CommonGrid.FindByName("lbl" + editor.ClassId)).TextColor = Constants.FocusColor;
             }
             catch (Exception ex)
             {
@@ -292,10 +283,8 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                var lblName = string.Empty;
-                var entryName = string.Empty;
-                var editorName = sender as Editor;
-                ((Label)CommonGrid.FindByName("lbl" + editorName.ClassId)).TextColor = Constants.UnFocusColor;
+                var editor = sender as Editor;
+                ((Label)CommonGrid.FindByName("lbl" + editor.ClassId)).TextColor = Constants.UnFocusColor;
             }
             catch (Exception ex)
             {
@@ -309,11 +298,9 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                var lblName = string.Empty;
-                var entryName = string.Empty;
-                var txtName = sender as Telerik.XamarinForms.Input.RadEntry;
-                string name = Convert.ToString(txtName.ClassId);
-                ((Label)CommonGrid.FindByName("lbl" + txtName.ClassId)).TextColor = Constants.UnFocusColor;
+                var entry = sender as Telerik.XamarinForms.Input.RadEntry;
+                string name = entry.ClassId;
+                ((Label)CommonGrid.FindByName("lbl" + entry.ClassId)).TextColor = Constants.UnFocusColor;
 
                 // An empty bill number raises a different message and skips the service check.
                 if (name == "AirwayBillNo")
