@@ -148,7 +148,7 @@ namespace ValvoLix.Views
                 if (Application.Current.Properties[Constants.App_Prop_UserType].ToString() != Constants.ModuleNm_ReceivingPerson)
                 {
                     {
-                        if (!isPageLoad)
+                        if (!suppressTypeChange)
                         {
                             var pkr = (Picker)sender;
                             if (pkr.SelectedItem != null)
@@ -167,15 +167,15 @@ namespace ValvoLix.Views
                                 // The flag is raised while ResetByconsole runs, so any nested call
                                 // of this handler during the reset takes the else branch. That
                                 // branch only clears the flag, so it cannot start a second reset.
-                                isPageLoad = true;
+                                suppressTypeChange = true;
                                 ((AirwaybillViewModel)this.BindingContext).ResetByconsole();
-                                isPageLoad = false;
+                                suppressTypeChange = false;
                             }
                         }
                         else {
                             // The selection change that arrives while the flag is set is consumed
                             // here. Clearing the flag lets the next user-made change go through.
-                            isPageLoad = false;
+                            suppressTypeChange = false;
                         }
                     }
                 }

@@ -24,7 +24,7 @@ namespace ValvoLix.Views
         /// Raised while the view model is first bound, so the console/direct selection it brings
         /// in is not taken for a user's change.
         /// </summary>
-        private bool isPageLoad = true;
+        private bool suppressTypeChange = true;
 
         void Button_Clicked(System.Object sender, System.EventArgs e)
         {

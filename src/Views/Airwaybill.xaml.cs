@@ -127,7 +127,7 @@ namespace ValvoLix.Views
                     }
                 }
                 BindingContext = objvm;
-                isPageLoad = false;
+                suppressTypeChange = false;
                 // The handler is added each time the constructor runs with this view model.
                 // Reusing the same view model for a second view leaves the first view subscribed
                 // as well.
