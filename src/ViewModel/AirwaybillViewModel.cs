@@ -246,7 +246,7 @@ namespace ValvoLix.ViewModel
                 // counts as set.
                 if (c_origin_code != null && destination_code != null)
                 {
-                    GetDropdownItems(Constants.Srv_GetManifestValues + origin_code.ToString() + "&dest=" + destination_code.ToString(), "Manifest");
+                    GetDropdownItems(Constants.Srv_GetManifestValues + origin_code + "&dest=" + destination_code, "Manifest");
                 }
                 PropertyChanged(this, new PropertyChangedEventArgs("origin_code"));
             }
@@ -350,7 +350,7 @@ namespace ValvoLix.ViewModel
 
                 if(origin_code!= null && c_destination_code != null)
                 {
-                    GetDropdownItems(Constants.Srv_GetManifestValues + origin_code.ToString() + "&dest=" + destination_code.ToString(), "Manifest");
+                    GetDropdownItems(Constants.Srv_GetManifestValues + origin_code + "&dest=" + destination_code, "Manifest");
                 }
                              
                 PropertyChanged(this, new PropertyChangedEventArgs("destination_code"));
@@ -708,7 +708,7 @@ namespace ValvoLix.ViewModel
                 }
                 try
                 {
-                    ManifestGrid objchk = ObjGridSource.Select(obj => obj).Where(x => x.manifest_number == manifest_number).FirstOrDefault();
+                    ManifestGrid objchk = ObjGridSource.Where(x => x.manifest_number == manifest_number).FirstOrDefault();
                     if (objchk != null)
                     {
                         await Application.Current.MainPage.DisplayAlert("Info", "Selected Manifest number is already linked", "OK");
@@ -738,7 +738,7 @@ namespace ValvoLix.ViewModel
                             GridSource = ObjGridSource;
 
                             ObservableCollection<string> ObjManfestList = ManifestList;
-                            string item = ObjManfestList.Select(obj => obj).Where(x => x == manifest_number).FirstOrDefault();
+                            string item = ObjManfestList.Where(x => x == manifest_number).FirstOrDefault();
                             if (item!=null)
                             {
                                 ObjManfestList.Remove(item);

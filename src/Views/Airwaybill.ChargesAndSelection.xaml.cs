@@ -36,7 +36,7 @@ namespace ValvoLix.Views
                     // The total is the per-kg figure times the actual weight. It stays empty when
                     // no weight has been entered.
                     if (!string.IsNullOrEmpty(totprerat) && !string.IsNullOrEmpty(viewobjct.actual_weight))
-                        viewobjct.total_charge = Math.Round(Convert.ToDecimal(Convert.ToDecimal(totprerat) * Convert.ToDecimal(viewobjct.actual_weight)), 2).ToString();
+                        viewobjct.total_charge = Math.Round(Convert.ToDecimal(totprerat) * Convert.ToDecimal(viewobjct.actual_weight), 2).ToString();
                 }
                 else if ((viewobjct.typedesc) != null && viewobjct.typedesc.ToLower() == "direct")
                 {

@@ -198,7 +198,7 @@ namespace ValvoLix.Views
                     if (griddata != null)
                     {
                         var data = (ManifestGrid)selectedData;
-                        griddata.Remove((ManifestGrid)selectedData);
+                        griddata.Remove(data);
                         grdData.ItemsSource = griddata;
 
 						var ItemSouceData = (System.Collections.ObjectModel.ObservableCollection<string>)pckManifest.ItemsSource;
@@ -317,7 +317,7 @@ namespace ValvoLix.Views
 
                             if (!string.IsNullOrWhiteSpace(isawbvalid))
                             {
-                                viewModel.isairwaybillvalid = isawbvalid.ToString();
+                                viewModel.isairwaybillvalid = isawbvalid;
                             }
                             else
                             {
