@@ -581,7 +581,7 @@ namespace ValvoLix.ViewModel
             GetDropdownItems(Constants.Srv_GetConsigneeName, "Consignee");
             AddManifestCommand = new Command(async () =>
             {
-                await GetManifestRecDetails();
+                await LinkSelectedManifest();
             });
 
             SaveCommand = new Command(async () =>
@@ -697,7 +697,7 @@ namespace ValvoLix.ViewModel
         /// Details are fetched from the service, and the added number is removed from the picker so
         /// it cannot be chosen twice.
         /// </summary>
-        public async Task GetManifestRecDetails()
+        public async Task LinkSelectedManifest()
         {
             if (manifest_number != null && manifest_number != "")
             {

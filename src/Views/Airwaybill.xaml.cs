@@ -170,7 +170,7 @@ namespace ValvoLix.Views
                 // charges, origin and destination from the latest selection.
                 if (name == "AgentName" || name == "CarrierNo")
                 {
-                    GetCarrierTarrifDetails();
+                    GetCarrierTariffDetails();
                 }
             }
             catch(Exception ex)
@@ -358,7 +358,7 @@ namespace ValvoLix.Views
         /// Looks up the carrier tariff for the bill's type, direct or console, and copies the first
         /// row onto the view model. After that it recalculates the total charge.
         /// </summary>
-        public void GetCarrierTarrifDetails()
+        public void GetCarrierTariffDetails()
         {
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
