@@ -12,7 +12,7 @@ namespace ValvoLix.Views
     {
         public void calculatetotalcharge()
         {
-            int rs = 1;
+            int fallbackRate = 1;
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
@@ -50,7 +50,7 @@ namespace ValvoLix.Views
                     {
                         // The rate starts at 1 and is only replaced when a tariff row exists. The
                         // bands below always overwrite it, including with a null column value.
-                        decimal? deftraf = rs;
+                        decimal? deftraf = fallbackRate;
                         // Each band's upper bound is inclusive: exactly 45 uses n, exactly 100
                         // uses C_45, and so on. Only weights above 500 use C_500.
                         if (wit <= 45)
@@ -75,7 +75,7 @@ namespace ValvoLix.Views
                         }
                         // A band rate of zero or less is stored as 1. A null band rate compares
                         // false with <= 0, so it is stored as null.
-                        viewobjct.rate = deftraf <= 0 ? rs : deftraf;
+                        viewobjct.rate = deftraf <= 0 ? fallbackRate : deftraf;
 
                         // Up to 100 kg, the tariff minimums are used as flat charges. Above 100
                         // kg, the per-kg values are multiplied by the weight. For example, 150 kg
@@ -89,9 +89,9 @@ namespace ValvoLix.Views
                         {
                             // A missing per-kg rate above 100 kg falls back to 1, so the charge
                             // then equals the weight.
-                            decimal? otr = (viewobjct.DirectTarrifData[0].OtherChargesAbove100 != null ? viewobjct.DirectTarrifData[0].OtherChargesAbove100 : rs);
+                            decimal? otr = (viewobjct.DirectTarrifData[0].OtherChargesAbove100 != null ? viewobjct.DirectTarrifData[0].OtherChargesAbove100 : fallbackRate);
                             viewobjct.other_charges = (wit * Convert.ToDouble(otr)).ToString();
-                            decimal? airchr = (viewobjct.DirectTarrifData[0].AirlineBillChargeAbove100 != null ? viewobjct.DirectTarrifData[0].AirlineBillChargeAbove100 : rs);
+                            decimal? airchr = (viewobjct.DirectTarrifData[0].AirlineBillChargeAbove100 != null ? viewobjct.DirectTarrifData[0].AirlineBillChargeAbove100 : fallbackRate);
                             viewobjct.airway_charge = (wit * Convert.ToDouble(airchr)).ToString();
                         }
                         // The basic amount never drops below the tariff minimum. For example, 50
