@@ -127,7 +127,7 @@ namespace ValvoLix.Views
                     }
                 }
                 BindingContext = objvm;
-                isPageLoad = false;
+                suppressTypeChange = false;
                 // The handler is added each time the constructor runs with this view model.
                 // Reusing the same view model for a second view leaves the first view subscribed
                 // as well.
@@ -149,10 +149,8 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                var lblName = string.Empty;
-                var entryName = string.Empty;
-                var pckName = sender as Xamarin.Forms.Picker;
-                ((Label)CommonGrid.FindByName("lbl" + pckName.ClassId)).TextColor = Constants.FocusColor;
+                var picker = sender as Xamarin.Forms.Picker;
+                ((Label)CommonGrid.FindByName("lbl" + picker.ClassId)).TextColor = Constants.FocusColor;
             }
             catch(Exception ex)
             {
@@ -165,16 +163,14 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                var lblName = string.Empty;
-                var entryName = string.Empty;
-                var pckName = sender as Xamarin.Forms.Picker;
-                string name = pckName.ClassId;
-                ((Label)CommonGrid.FindByName("lbl" + pckName.ClassId)).TextColor = Constants.UnFocusColor;
+                var picker = sender as Xamarin.Forms.Picker;
+                string name = picker.ClassId;
+                ((Label)CommonGrid.FindByName("lbl" + picker.ClassId)).TextColor = Constants.UnFocusColor;
                 // Leaving the agent or carrier picker reloads the tariff. This refreshes rate,
                 // charges, origin and destination from the latest selection.
                 if (name == "AgentName" || name == "CarrierNo")
                 {
-                    GetCarrierTarrifDetails();
+                    GetCarrierTariffDetails();
                 }
             }
             catch(Exception ex)
@@ -202,7 +198,7 @@ namespace ValvoLix.Views
                     if (griddata != null)
                     {
                         var data = (ManifestGrid)selectedData;
-                        griddata.Remove((ManifestGrid)selectedData);
+                        griddata.Remove(data);
                         grdData.ItemsSource = griddata;
 
 						var ItemSouceData = (System.Collections.ObjectModel.ObservableCollection<string>)pckManifest.ItemsSource;
@@ -233,11 +229,8 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                var lblName = string.Empty;
-                var entryName = string.Empty;
-                var txtName = sender as Telerik.XamarinForms.Input.RadEntry;
-                var value = txtName.Text;
-                ((Label)CommonGrid.FindByName("lbl" + txtName.ClassId)).TextColor = Constants.FocusColor;
+                var entry = sender as Telerik.XamarinForms.Input.RadEntry;
+                ((Label)CommonGrid.FindByName("lbl" + entry.ClassId)).TextColor = Constants.FocusColor;
             }
             catch (Exception ex)
             {
@@ -276,10 +269,8 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                var lblName = string.Empty;
-                var entryName = string.Empty;
-                var editorName = sender as Editor;
-                ((Label)CommonGrid.FindByName("lbl" + editorName.ClassId)).TextColor = Constants.FocusColor;
+                var editor = sender as Editor;
+                ((Label)CommonGrid.FindByName("lbl" + editor.ClassId)).TextColor = Constants.FocusColor;
             }
             catch (Exception ex)
             {
@@ -292,10 +283,8 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                var lblName = string.Empty;
-                var entryName = string.Empty;
-                var editorName = sender as Editor;
-                ((Label)CommonGrid.FindByName("lbl" + editorName.ClassId)).TextColor = Constants.UnFocusColor;
+                var editor = sender as Editor;
+                ((Label)CommonGrid.FindByName("lbl" + editor.ClassId)).TextColor = Constants.UnFocusColor;
             }
             catch (Exception ex)
             {
@@ -309,11 +298,9 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                var lblName = string.Empty;
-                var entryName = string.Empty;
-                var txtName = sender as Telerik.XamarinForms.Input.RadEntry;
-                string name = Convert.ToString(txtName.ClassId);
-                ((Label)CommonGrid.FindByName("lbl" + txtName.ClassId)).TextColor = Constants.UnFocusColor;
+                var entry = sender as Telerik.XamarinForms.Input.RadEntry;
+                string name = entry.ClassId;
+                ((Label)CommonGrid.FindByName("lbl" + entry.ClassId)).TextColor = Constants.UnFocusColor;
 
                 // An empty bill number raises a different message and skips the service check.
                 if (name == "AirwayBillNo")
@@ -330,7 +317,7 @@ namespace ValvoLix.Views
 
                             if (!string.IsNullOrWhiteSpace(isawbvalid))
                             {
-                                viewModel.isairwaybillvalid = isawbvalid.ToString();
+                                viewModel.isairwaybillvalid = isawbvalid;
                             }
                             else
                             {
@@ -371,7 +358,7 @@ namespace ValvoLix.Views
         /// Looks up the carrier tariff for the bill's type, direct or console, and copies the first
         /// row onto the view model. After that it recalculates the total charge.
         /// </summary>
-        public void GetCarrierTarrifDetails()
+        public void GetCarrierTariffDetails()
         {
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
