@@ -148,10 +148,10 @@ namespace ValvoLix.Views
                     // replaced by a blank form.
                     if (TabSource.HeaderText == "Consignment Booking" || (TabSource.HeaderText == "Consignment Details" && !IsRaisedFromToolbar))
                     {
-                        var marvel = new ConsignmentBookingViewModel();
-                        var consignmentBooking = new ConsignmentBooking(marvel);
-                        var Reset = new ToolbarItem { Command = marvel.ResetCommand, Icon = "Reset.png", Text = "Reset", Priority = 0, Order = ToolbarItemOrder.Default };
-                        var Save = new ToolbarItem { Command = marvel.SaveCommand, Icon = "Save.png", Text = "Save", Priority = 0, Order = ToolbarItemOrder.Default };
+                        var consignmentBookingViewModel = new ConsignmentBookingViewModel();
+                        var consignmentBooking = new ConsignmentBooking(consignmentBookingViewModel);
+                        var Reset = new ToolbarItem { Command = consignmentBookingViewModel.ResetCommand, Icon = "Reset.png", Text = "Reset", Priority = 0, Order = ToolbarItemOrder.Default };
+                        var Save = new ToolbarItem { Command = consignmentBookingViewModel.SaveCommand, Icon = "Save.png", Text = "Save", Priority = 0, Order = ToolbarItemOrder.Default };
                         // A deliver person sees the booking form without Save or Reset.
                         if (Application.Current.Properties[Constants.App_Prop_UserType].ToString() != Constants.ModuleNm_DeliverPerson)
                         {
@@ -679,14 +679,14 @@ namespace ValvoLix.Views
                     // block, so it closes even when the download or the write fails.
                     UserDialogs.Instance.ShowLoading("Loading...");
 
-                    using (ServiceHelper objSHprSales = new ServiceHelper())
+                    using (ServiceHelper objSHpr = new ServiceHelper())
                     {
                         // The whole PDF is held in memory as a byte array before it is written.
-                        byte[] bytearr = objSHprSales.GetWebServiceStreamResponse(Constants.Srv_GetManifestPDFStream + SelectedListItemId + "&Type=" + Type);
-                        var cc = Xamarin.Forms.DependencyService.Get<ISystemHelper>();
+                        byte[] bytearr = objSHpr.GetWebServiceStreamResponse(Constants.Srv_GetManifestPDFStream + SelectedListItemId + "&Type=" + Type);
+                        var systemHelper = Xamarin.Forms.DependencyService.Get<ISystemHelper>();
                         // The file is named after the record id, for example 1234.pdf. Records of
                         // different types with the same id share one file name.
-                        string sPath = Path.Combine(cc.GetTemporaryDirectory(), $"{SelectedListItemId}.pdf");
+                        string sPath = Path.Combine(systemHelper.GetTemporaryDirectory(), $"{SelectedListItemId}.pdf");
                         // FileMode.CreateNew throws if the file exists, so an earlier copy is
                         // deleted first.
                         if (File.Exists(sPath))
@@ -699,7 +699,7 @@ namespace ValvoLix.Views
                         }
                         // The file is opened only after the stream is disposed, so the viewer gets
                         // the complete file.
-                        cc.OpenPdf(sPath);
+                        systemHelper.OpenPdf(sPath);
                     }
                 });
             }
