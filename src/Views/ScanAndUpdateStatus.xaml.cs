@@ -81,7 +81,7 @@ namespace ValvoLix.Views
                 // and all other roles validate an airway bill number.
                 if (Application.Current.Properties[Helper.Constants.App_Prop_UserType].ToString() == Helper.Constants.ModuleNm_DeliverPerson)
                 {
-                    CheckIsValid();
+                    CheckIsValidConsignment();
                     if (IsvalidConsignment)
                     {
                         Message.Text = Helper.Constants.Msg_BarcodeSuccess;
@@ -109,7 +109,7 @@ namespace ValvoLix.Views
                     BtnDeliveredStatus.IsVisible = false;
                     BtnReturnedStatus.IsVisible = false;
 
-                    CheckIsValidNumber();
+                    CheckIsValidAWBNo();
                     if (IsvalidAWBNo)
                     {
                         Message.Text = Helper.Constants.Msg_BarcodeSuccess;
@@ -131,7 +131,7 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Helper.Constants.LogKeyWord_Exit, Helper.Constants.Log_Type.Info.ToString(), userid);
         }
 
-        public void CheckIsValid()
+        public void CheckIsValidConsignment()
         {
             // Cleared before the call, so an empty response or an exception leaves the consignment
             // marked invalid.
@@ -176,7 +176,7 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Helper.Constants.LogKeyWord_Exit, Helper.Constants.Log_Type.Info.ToString(), userid);
         }
 
-        public void CheckIsValidNumber()
+        public void CheckIsValidAWBNo()
         {
             IsvalidAWBNo = false;
             ObjLogger.Log(LogClassName, Helper.Constants.LogKeyWord_Entry, Helper.Constants.Log_Type.Info.ToString(), userid);
