@@ -147,7 +147,7 @@ namespace ValvoLix.Views
                     string userid = Application.Current.Properties[Helper.Constants.App_Prop_UserId].ToString();
                     ObjLogger.Log(LogClassName, Helper.Constants.LogKeyWord_DBEntry, Helper.Constants.Log_Type.Info.ToString(), userid);
                     // The trimmed scanned text is appended as the consigno query value.
-                    string strResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_CheckConsignmentNo + "consigno=" + Uri.EscapeDataString(ScannedCode.Text.ToString().Trim()));
+                    string strResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_CheckConsignmentNo + "consigno=" + Uri.EscapeDataString(ScannedCode.Text.Trim()));
                     if (!string.IsNullOrWhiteSpace(strResult))
                     {
                         Helper.ResponseResult objResponseResult = new Helper.ResponseResult();
@@ -278,14 +278,14 @@ namespace ValvoLix.Views
                                 // connecting staff keep the default "awb" type.
                                 Type = "consignment";
                             }
-                            string strResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_UpdateAWBStatus + "AWBID=" + Uri.EscapeDataString(ScannedCode.Text.ToString().Trim()) + "&updatedby=" + userId + "&Status=" + StatusCd + "&remarks=" + Uri.EscapeDataString(Remarks.Text?.Trim() ?? "") + "&Type=" + Type);
+                            string strResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_UpdateAWBStatus + "AWBID=" + Uri.EscapeDataString(ScannedCode.Text.Trim()) + "&updatedby=" + userId + "&Status=" + StatusCd + "&remarks=" + Uri.EscapeDataString(Remarks.Text?.Trim() ?? "") + "&Type=" + Type);
                             // The signature upload is independent of the status result. It runs
                             // whenever signature bytes exist, before the status response is
                             // checked.
                             if (Signature != null && Signature.Length > 0)
                             {
                                 SignatureClass objSignatureClass = new SignatureClass();
-                                objSignatureClass.consignment_number = ScannedCode.Text.ToString().Trim();
+                                objSignatureClass.consignment_number = ScannedCode.Text.Trim();
                                 string buffer64 = Convert.ToBase64String(Signature, 0, Signature.Length);
                                 objSignatureClass.SignatureStream = buffer64;
                                 string json = Newtonsoft.Json.JsonConvert.SerializeObject(objSignatureClass);
@@ -297,7 +297,7 @@ namespace ValvoLix.Views
                                 objResponseResult = Newtonsoft.Json.JsonConvert.DeserializeObject<Helper.ResponseResult>(strResult);
                                 // Success needs a code of 1. Any other code, including 0 or a
                                 // negative value, gives the common error message.
-                                Msg = objResponseResult.code == 1 ? Msg = Helper.Constants.Msg_StatusUpdated : Helper.Constants.Msg_Common_Error;
+                                Msg = objResponseResult.code == 1 ? Helper.Constants.Msg_StatusUpdated : Helper.Constants.Msg_Common_Error;
                                 Status = objResponseResult.code;
                                 // The delivery text is only sent after the status update succeeds,
                                 // and only for delivery staff. Its code then replaces Status, so a
@@ -305,12 +305,12 @@ namespace ValvoLix.Views
                                 // already updated.
                                 if (objResponseResult.code == 1 && Application.Current.Properties[Helper.Constants.App_Prop_UserType].ToString() == Helper.Constants.ModuleNm_DeliverPerson)
                                 {
-                                    string strSMSResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_SendDeliveryStatusSMS + Uri.EscapeDataString(ScannedCode.Text.ToString().Trim()));
+                                    string strSMSResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_SendDeliveryStatusSMS + Uri.EscapeDataString(ScannedCode.Text.Trim()));
                                     if (!string.IsNullOrWhiteSpace(strSMSResult))
                                     {
                                         Helper.ResponseResult objSMSResponseResult = new Helper.ResponseResult();
                                         objSMSResponseResult = Newtonsoft.Json.JsonConvert.DeserializeObject<Helper.ResponseResult>(strSMSResult);
-                                        Msg = objSMSResponseResult.code == 1 ? Msg = Helper.Constants.Msg_StatusUpdated : Helper.Constants.Msg_Common_Error;
+                                        Msg = objSMSResponseResult.code == 1 ? Helper.Constants.Msg_StatusUpdated : Helper.Constants.Msg_Common_Error;
                                         Status = objSMSResponseResult.code;
                                     }
                                 }
