@@ -150,8 +150,7 @@ namespace ValvoLix.Views
                     string strResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_CheckConsignmentNo + "consigno=" + Uri.EscapeDataString(ScannedCode.Text.Trim()));
                     if (!string.IsNullOrWhiteSpace(strResult))
                     {
-                        Helper.ResponseResult objResponseResult = new Helper.ResponseResult();
-                        objResponseResult = Newtonsoft.Json.JsonConvert.DeserializeObject<Helper.ResponseResult>(strResult);
+                        Helper.ResponseResult objResponseResult = Newtonsoft.Json.JsonConvert.DeserializeObject<Helper.ResponseResult>(strResult);
                         if (objResponseResult.code != 1)
                         {
                             string Msg = Helper.Constants.Msg_Common_Error;
@@ -191,8 +190,7 @@ namespace ValvoLix.Views
                     string strResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_CheckAWBNo + "airwaybillno=" + Uri.EscapeDataString(ScannedCode.Text));
                     if (!string.IsNullOrWhiteSpace(strResult))
                     {
-                        Helper.ResponseResult objResponseResult = new Helper.ResponseResult();
-                        objResponseResult = Newtonsoft.Json.JsonConvert.DeserializeObject<Helper.ResponseResult>(strResult);
+                        Helper.ResponseResult objResponseResult = Newtonsoft.Json.JsonConvert.DeserializeObject<Helper.ResponseResult>(strResult);
                         if (objResponseResult.code != 1)
                         {
                             string Msg = Helper.Constants.Msg_Common_Error;
@@ -293,8 +291,7 @@ namespace ValvoLix.Views
                             }
                             if (!string.IsNullOrWhiteSpace(strResult))
                             {
-                                Helper.ResponseResult objResponseResult = new Helper.ResponseResult();
-                                objResponseResult = Newtonsoft.Json.JsonConvert.DeserializeObject<Helper.ResponseResult>(strResult);
+                                Helper.ResponseResult objResponseResult = Newtonsoft.Json.JsonConvert.DeserializeObject<Helper.ResponseResult>(strResult);
                                 // Success needs a code of 1. Any other code, including 0 or a
                                 // negative value, gives the common error message.
                                 Msg = objResponseResult.code == 1 ? Helper.Constants.Msg_StatusUpdated : Helper.Constants.Msg_Common_Error;
@@ -308,8 +305,7 @@ namespace ValvoLix.Views
                                     string strSMSResult = objServiceHelper.GetWebServiceJsonResponse(Helper.Constants.Srv_SendDeliveryStatusSMS + Uri.EscapeDataString(ScannedCode.Text.Trim()));
                                     if (!string.IsNullOrWhiteSpace(strSMSResult))
                                     {
-                                        Helper.ResponseResult objSMSResponseResult = new Helper.ResponseResult();
-                                        objSMSResponseResult = Newtonsoft.Json.JsonConvert.DeserializeObject<Helper.ResponseResult>(strSMSResult);
+                                        Helper.ResponseResult objSMSResponseResult = Newtonsoft.Json.JsonConvert.DeserializeObject<Helper.ResponseResult>(strSMSResult);
                                         Msg = objSMSResponseResult.code == 1 ? Helper.Constants.Msg_StatusUpdated : Helper.Constants.Msg_Common_Error;
                                         Status = objSMSResponseResult.code;
                                     }
