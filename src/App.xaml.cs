@@ -14,15 +14,13 @@ namespace ValvoLix
         // so the flag stands for the whole set.
         if (!Application.Current.Properties.ContainsKey(Constants.App_Prop_IsUserLoggedIn))
         {
-            Application.Current.Properties.Add(Constants.App_Prop_IsUserLoggedIn, ("false").ToString());
-            Application.Current.Properties.Add(Constants.App_Prop_UserId, (string.Empty).ToString());
-            Application.Current.Properties.Add(Constants.App_Prop_UserType, (string.Empty).ToString());
-            Application.Current.Properties.Add(Constants.App_Prop_UserTypeCd, ((string.Empty)).ToString());
+            Application.Current.Properties.Add(Constants.App_Prop_IsUserLoggedIn, "false");
+            Application.Current.Properties.Add(Constants.App_Prop_UserId, string.Empty);
+            Application.Current.Properties.Add(Constants.App_Prop_UserType, string.Empty);
+            Application.Current.Properties.Add(Constants.App_Prop_UserTypeCd, string.Empty);
         }
         // Not awaited, so storing the seeded defaults does not block startup.
         Application.Current.SavePropertiesAsync();
-
-        string vIsUserLoggedIn = Application.Current.Properties[Constants.App_Prop_IsUserLoggedIn].ToString();
 
        
         MainPage = new NavigationPage(new Login());
