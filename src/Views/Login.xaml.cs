@@ -119,11 +119,11 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                RadEntry radNotnull = sender as RadEntry;
+                RadEntry radEntry = sender as RadEntry;
 
                 // The caption stays visible after focus leaves if the field has text. Otherwise
                 // the watermark alone would hide what the field holds. Only the colour reverts.
-                if (radNotnull.Text == null || radNotnull.Text == string.Empty)
+                if (radEntry.Text == null || radEntry.Text == string.Empty)
                 {
                     // Hiding is limited to empty fields; both null and an empty string count as
                     // empty.
@@ -158,10 +158,10 @@ namespace ValvoLix.Views
             ObjLogger.Log(LogClassName, Constants.LogKeyWord_Entry, Constants.Log_Type.Info.ToString(), userid);
             try
             {
-                RadEntry radNotnull = sender as RadEntry;
+                RadEntry radEntry = sender as RadEntry;
                 // Same rule as the user name field: the caption collapses only when the password
                 // is null or empty.
-                if (radNotnull.Text == null || radNotnull.Text == string.Empty)
+                if (radEntry.Text == null || radEntry.Text == string.Empty)
                 {
                     StkPassword.HeightRequest = 0;
                 }
