@@ -35,7 +35,6 @@ namespace ValvoLix.Views
 
         public FontResolverInfo ResolveTypeface(string familyName, bool isBold, bool isItalic)
         {
-            var assembly = typeof(App).GetTypeInfo().Assembly;
             if (familyName.Equals("Century Gothic", StringComparison.CurrentCultureIgnoreCase))
             {
 
@@ -55,7 +54,7 @@ namespace ValvoLix.Views
                 }
                 else//regular
                 {
-                    return new FontResolverInfo("Fonts.GOTHIC.TTF"); ;
+                    return new FontResolverInfo("Fonts.GOTHIC.TTF");
                 }
             }
 
