@@ -85,7 +85,6 @@ namespace ValvoLix.Helper
                 // arrive intact.
                 byte[] jsonbyte = Encoding.ASCII.GetBytes(jsoncontent);
                 httpWebRequest.ContentLength = jsonbyte.Length;
-                httpWebRequest.ContentLength = jsonbyte.Length;
                 Stream stream = httpWebRequest.GetRequestStream();
                 stream.Write(jsonbyte, 0, jsonbyte.Length);
                 stream.Close();
