@@ -263,24 +263,19 @@ namespace ValvoLix.Views
                 switch (ScreenName)
                 {
                     case "ConsignmentBooking":
-                        var ViewConBoo = new ConsignmentBooking();
-                        newTab.Content = ViewConBoo;
+                        newTab.Content = new ConsignmentBooking();
                         break;
                     case "ConsignmentHistory":
-                        var ViewConHist = new ConsignmentHistory();
-                        newTab.Content = ViewConHist;
+                        newTab.Content = new ConsignmentHistory();
                         break;
                     case "ManifestBooking":
-                        var ViewConMani = new Manifest();
-                        newTab.Content = ViewConMani;
+                        newTab.Content = new Manifest();
                         break;
                     case "UpdateStatus":
-                        var ViewScanStatus = new ScanAndUpdateStatus(false);
-                        newTab.Content = ViewScanStatus;
+                        newTab.Content = new ScanAndUpdateStatus(false);
                         break;
                     case "Airwaybill":
-                        var ViewAwbill = new Airwaybill(new AirwaybillViewModel());
-                        newTab.Content = ViewAwbill;
+                        newTab.Content = new Airwaybill(new AirwaybillViewModel());
                         break;
                 }
                 // The index of the new tab equals the number of tabs added before it.
