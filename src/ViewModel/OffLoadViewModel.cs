@@ -574,24 +574,21 @@ namespace ValvoLix.ViewModel
 
                             ObjLogger.Log(LogClassName, Constants.LogKeyWord_DBExit, Constants.Log_Type.Info.ToString(), userid);
 
-                            if (saveResult != null)
+                            Msg = Constants.Msg_Common_Error;
+                            // A code of -1 means failure. Any other code counts as success.
+                            MsgType = saveResult.code != -1 ? "Success" : "Error";
+                            if (saveResult.code != -1)
                             {
-                                Msg = Constants.Msg_Common_Error;
-                                // A code of -1 means failure. Any other code counts as success.
-                                MsgType = saveResult.code != -1 ? "Success" : "Error";
-                                if (saveResult.code != -1)
+
+                                Msg = Constants.Msg_Saved_Success;
+                                IsSuccess = true;
+
+                                // Navigation has to run on the main thread. It is queued
+                                // before the alert is shown.
+                                Device.BeginInvokeOnMainThread(() =>
                                 {
-
-                                    Msg = Constants.Msg_Saved_Success;
-                                    IsSuccess = true;
-
-                                    // Navigation has to run on the main thread. It is queued
-                                    // before the alert is shown.
-                                    Device.BeginInvokeOnMainThread(() =>
-                                    {
-                                        NavigateToHistory();
-                                    });
-                                }
+                                    NavigateToHistory();
+                                });
                             }
                         }
                     });
