@@ -123,7 +123,6 @@ namespace ValvoLix.Views
                         // entry.
                         if (txeBox != null && string.Equals(txeBox.ClassId, cont.ControlId, StringComparison.InvariantCultureIgnoreCase))
                         {
-                            this.CommonGrid.FindByName<RowDefinition>(cont.RowId);
                             Label lbl = (Label)this.CommonGrid.FindByName(cont.LabelId);
 
                             // Whether or not the label is found, the scan stops at the first
@@ -147,7 +146,6 @@ namespace ValvoLix.Views
                         var txpBox = Ctl as Picker;
                         if (txpBox != null && string.Equals(txpBox.ClassId, cont.ControlId, StringComparison.InvariantCultureIgnoreCase))
                         {
-                            this.CommonGrid.FindByName<RowDefinition>(cont.RowId);
                             Label lbl = (Label)this.CommonGrid.FindByName(cont.LabelId);
 
                             if (lbl == null)
@@ -199,7 +197,6 @@ namespace ValvoLix.Views
                     {
                         visibleControlID = cont.ControlId;
                         RowVisibleID = cont.RowId;
-                        this.CommonGrid.FindByName<RowDefinition>(RowVisibleID);
                         Label lbl = (Label)this.CommonGrid.FindByName(cont.LabelId);
                         lbl.TextColor = ValvoLix.Helper.Constants.FocusColor;
                         break;
@@ -243,7 +240,6 @@ namespace ValvoLix.Views
                         // the emptiness test only looks up the row.
                         if (txtControl.Text == null || txtControl.Text == string.Empty)
                         {
-                            this.CommonGrid.FindByName<RowDefinition>(RowVisibleID);
                         }
                         Label lbl = (Label)this.CommonGrid.FindByName(cont.LabelId);
                         lbl.TextColor = ValvoLix.Helper.Constants.UnFocusColor;
@@ -285,7 +281,6 @@ namespace ValvoLix.Views
                     {
                         visibleControlID = cont.ControlId;
                         RowVisibleID = cont.RowId;
-                        this.CommonGrid.FindByName<RowDefinition>(RowVisibleID);
                         Label lbl = (Label)this.CommonGrid.FindByName(cont.LabelId);
                         lbl.TextColor = ValvoLix.Helper.Constants.FocusColor;
 
@@ -328,7 +323,6 @@ namespace ValvoLix.Views
                         // is.
                         if (txtControl.SelectedItem == null || txtControl.SelectedItem.ToString() == string.Empty)
                         {
-                            this.CommonGrid.FindByName<RowDefinition>(RowVisibleID);
                         }
                         Label lbl = (Label)this.CommonGrid.FindByName(cont.LabelId);
                         lbl.TextColor = ValvoLix.Helper.Constants.UnFocusColor;
